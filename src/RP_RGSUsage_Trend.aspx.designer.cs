@@ -1,0 +1,26 @@
+public partial class RP_RGSUsage_Trend
+{
+    protected global::Telerik.Web.UI.RadFormDecorator RadFormDecorator1;
+    protected global::Telerik.Web.UI.RadSkinManager RadSkinManager1;
+    protected global::System.Web.UI.WebControls.Label Label8;
+    protected global::System.Web.UI.WebControls.Label Label9;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart1;
+    protected global::System.Web.UI.WebControls.Label Label11;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart2;
+    protected global::System.Web.UI.WebControls.Label Label12;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart3;
+    protected global::System.Web.UI.WebControls.Label Label13;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart4;
+    protected global::System.Web.UI.WebControls.Label Label14;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart5;
+    protected global::System.Web.UI.WebControls.Label Label15;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart6;
+    protected global::System.Web.UI.WebControls.Label Label16;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart7;
+    protected global::System.Web.UI.WebControls.Label Label17;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart8;
+    protected global::System.Web.UI.WebControls.Label Label18;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart9;
+    protected global::Telerik.Web.UI.RadAjaxManager RadAjaxManager1;
+    protected global::Telerik.Web.UI.RadAjaxLoadingPanel LoadingPanel1;
+}
