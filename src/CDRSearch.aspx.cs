@@ -24,7 +24,7 @@ public partial class RP_CDRSearch : System.Web.UI.Page
             HttpCookie aCookie = Request.Cookies["BOCLicenseSettings"];
             if (aCookie == null)
                 Response.Redirect("Settings.aspx");
-            else if (!String.IsNullOrEmpty(DR.StringCipher.Decrypt(aCookie["expires"], "CIPHER_KEY_PLACEHOLDER")) && DateTime.Parse(DR.StringCipher.Decrypt(aCookie["expires"], "CIPHER_KEY_PLACEHOLDER")) < DateTime.Now && DR.StringCipher.Decrypt(aCookie["good"], "CIPHER_KEY_PLACEHOLDER") == "False")
+            else if (!String.IsNullOrEmpty(DR.StringCipher.Decrypt(aCookie["expires"], "CookieKeyPlaceholder")) && DateTime.Parse(DR.StringCipher.Decrypt(aCookie["expires"], "CookieKeyPlaceholder")) < DateTime.Now && DR.StringCipher.Decrypt(aCookie["good"], "CookieKeyPlaceholder") == "False")
                 Response.Redirect("Expired.aspx");
         }
         catch { }
@@ -60,7 +60,7 @@ public partial class RP_CDRSearch : System.Web.UI.Page
         {
             HttpCookie cookie = Request.Cookies[cookiename];
             if (cookie != null)
-                retVal = DR.StringCipher.Decrypt(cookie[val], "CIPHER_KEY_PLACEHOLDER");
+                retVal = DR.StringCipher.Decrypt(cookie[val], "CookieKeyPlaceholder");
         }
         catch
         {

@@ -107,7 +107,7 @@ public partial class CF_HourlyStats : System.Web.UI.Page
             HttpCookie aCookie = Request.Cookies[cookiename];
             if (aCookie != null)
             {
-                ret = StringCipher.Decrypt(aCookie[val], "CIPHER_PASSPHRASE_PLACEHOLDER");
+                ret = StringCipher.Decrypt(aCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

@@ -68,8 +68,8 @@ public class CF_HourlyStats_Range : System.Web.UI.Page, System.Web.SessionState.
                 Response.Redirect("Settings.aspx");
             else
             {
-                if (!string.IsNullOrEmpty(StringCipher.Decrypt(licSett["expires"], "CIPHER_KEY_PLACEHOLDER")))
-                    if (DateTime.Parse(StringCipher.Decrypt(licSett["expires"], "CIPHER_KEY_PLACEHOLDER")) < DateTime.Now && StringCipher.Decrypt(licSett["good"], "CIPHER_KEY_PLACEHOLDER") == "False")
+                if (!string.IsNullOrEmpty(StringCipher.Decrypt(licSett["expires"], "CookieKeyPlaceholder")))
+                    if (DateTime.Parse(StringCipher.Decrypt(licSett["expires"], "CookieKeyPlaceholder")) < DateTime.Now && StringCipher.Decrypt(licSett["good"], "CookieKeyPlaceholder") == "False")
                         Response.Redirect("Expired.aspx");
             }
         }
@@ -143,7 +143,7 @@ public class CF_HourlyStats_Range : System.Web.UI.Page, System.Web.SessionState.
             HttpCookie myCookie = Request.Cookies[cookiename];
             if (myCookie != null)
             {
-                rt = StringCipher.Decrypt(myCookie[val], "CIPHER_KEY_PLACEHOLDER");
+                rt = StringCipher.Decrypt(myCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

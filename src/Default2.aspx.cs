@@ -35,9 +35,9 @@ public partial class Default2 : System.Web.UI.Page, System.Web.SessionState.IReq
             }
             else
             {
-                if (!string.IsNullOrEmpty(StringCipher.Decrypt(license["expires"], "<cipher-passphrase>")))
+                if (!string.IsNullOrEmpty(StringCipher.Decrypt(license["expires"], "CookieKeyPlaceholder")))
                 {
-                    if ((DateTime.Parse(StringCipher.Decrypt(license["expires"], "<cipher-passphrase>")) < DateTime.Now) && StringCipher.Decrypt(license["good"], "<cipher-passphrase>") == "False")
+                    if ((DateTime.Parse(StringCipher.Decrypt(license["expires"], "CookieKeyPlaceholder")) < DateTime.Now) && StringCipher.Decrypt(license["good"], "CookieKeyPlaceholder") == "False")
                     {
                         Response.Redirect("Expired.aspx");
                     }
@@ -98,7 +98,7 @@ public partial class Default2 : System.Web.UI.Page, System.Web.SessionState.IReq
             HttpCookie license = Request.Cookies[cookiename];
             if (license != null)
             {
-                temp = StringCipher.Decrypt(license[val], "<cipher-passphrase>");
+                temp = StringCipher.Decrypt(license[val], "CookieKeyPlaceholder");
             }
         }
         catch

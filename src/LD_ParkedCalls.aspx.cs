@@ -27,11 +27,11 @@ public partial class LD_ParkedCalls : System.Web.UI.Page
             }
             else
             {
-                if (!String.IsNullOrEmpty(StringCipher.Decrypt(cookieReq["expires"], "YOUR_CIPHER_KEY")))
+                if (!String.IsNullOrEmpty(StringCipher.Decrypt(cookieReq["expires"], "CookieKeyPlaceholder")))
                 {
-                    if (DateTime.Parse(StringCipher.Decrypt(cookieReq["expires"], "YOUR_CIPHER_KEY")) < DateTime.Now)
+                    if (DateTime.Parse(StringCipher.Decrypt(cookieReq["expires"], "CookieKeyPlaceholder")) < DateTime.Now)
                     {
-                        if ((StringCipher.Decrypt(cookieReq["good"], "YOUR_CIPHER_KEY")) == "False")
+                        if ((StringCipher.Decrypt(cookieReq["good"], "CookieKeyPlaceholder")) == "False")
                         {
                             Response.Redirect("Expired.aspx");
                         }
@@ -84,7 +84,7 @@ public partial class LD_ParkedCalls : System.Web.UI.Page
 
             if (cookieReq != null)
             {
-                retval = StringCipher.Decrypt(cookieReq[val], "YOUR_CIPHER_KEY");
+                retval = StringCipher.Decrypt(cookieReq[val], "CookieKeyPlaceholder");
             }
         }
         catch

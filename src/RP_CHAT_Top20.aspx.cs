@@ -67,9 +67,9 @@ public partial class RP_CHAT_Top20 : System.Web.UI.Page
             else
             {
                 //check license
-                if (!String.IsNullOrEmpty(StringCipher.Decrypt(myLicenseSettings["expires"], "<cipher-key>")))
+                if (!String.IsNullOrEmpty(StringCipher.Decrypt(myLicenseSettings["expires"], "CookieKeyPlaceholder")))
                 {
-                    if (DateTime.Parse(StringCipher.Decrypt(myLicenseSettings["expires"], "<cipher-key>")) < DateTime.Now && StringCipher.Decrypt(myLicenseSettings["good"], "<cipher-key>") == "False")
+                    if (DateTime.Parse(StringCipher.Decrypt(myLicenseSettings["expires"], "CookieKeyPlaceholder")) < DateTime.Now && StringCipher.Decrypt(myLicenseSettings["good"], "CookieKeyPlaceholder") == "False")
                     {
                         Response.Redirect("Expired.aspx");
                     }
@@ -125,7 +125,7 @@ public partial class RP_CHAT_Top20 : System.Web.UI.Page
 
             if (aCookie != null)
             {
-                retVal = StringCipher.Decrypt(aCookie[val], "<cipher-key>");
+                retVal = StringCipher.Decrypt(aCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

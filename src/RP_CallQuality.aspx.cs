@@ -94,7 +94,7 @@ public partial class RP_CallQuality : System.Web.UI.Page
             HttpCookie KPICookie = Request.Cookies[cookiename];
             if (KPICookie != null)
             {
-                cookieval = DR.StringCipher.Decrypt(KPICookie[val], "COOKIE_CIPHER_KEY_PLACEHOLDER");
+                cookieval = DR.StringCipher.Decrypt(KPICookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

@@ -54,11 +54,11 @@ public partial class RP_CallQuality_Range : System.Web.UI.Page
             }
             else
             {
-                if (!string.IsNullOrEmpty(StringCipher.Decrypt(llicense["expires"], "CIPHER_PASSPHRASE_PLACEHOLDER")))
+                if (!string.IsNullOrEmpty(StringCipher.Decrypt(llicense["expires"], "CookieKeyPlaceholder")))
                 {
-                    if (DateTime.Parse(StringCipher.Decrypt(llicense["expires"], "CIPHER_PASSPHRASE_PLACEHOLDER")) < DateTime.Now)
+                    if (DateTime.Parse(StringCipher.Decrypt(llicense["expires"], "CookieKeyPlaceholder")) < DateTime.Now)
                     {
-                        if (StringCipher.Decrypt(llicense["good"], "CIPHER_PASSPHRASE_PLACEHOLDER") == "False")
+                        if (StringCipher.Decrypt(llicense["good"], "CookieKeyPlaceholder") == "False")
                             Response.Redirect("Expired.aspx");
                     }
 
@@ -121,7 +121,7 @@ public partial class RP_CallQuality_Range : System.Web.UI.Page
             HttpCookie aCookie = Request.Cookies[cookiename];
             if (aCookie != null)
             {
-                ret = StringCipher.Decrypt(aCookie[val], "CIPHER_PASSPHRASE_PLACEHOLDER");
+                ret = StringCipher.Decrypt(aCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

@@ -306,7 +306,7 @@ public partial class RP_FailureSummary : System.Web.UI.Page, System.Web.SessionS
 
             if (aCookie != null)
             {
-                rstr = DR.StringCipher.Decrypt(aCookie[val], "CHANGE_ME_COOKIE_KEY");
+                rstr = DR.StringCipher.Decrypt(aCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

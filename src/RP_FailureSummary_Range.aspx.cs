@@ -43,9 +43,9 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
             }
             else
             {
-                if (!string.IsNullOrEmpty(StringCipher.Decrypt(license["expires"], "<cipher-passphrase>")))
+                if (!string.IsNullOrEmpty(StringCipher.Decrypt(license["expires"], "CookieKeyPlaceholder")))
                 {
-                    if ((DateTime.Parse(StringCipher.Decrypt(license["expires"], "<cipher-passphrase>")) < DateTime.Now) && StringCipher.Decrypt(license["good"], "<cipher-passphrase>") == "False")
+                    if ((DateTime.Parse(StringCipher.Decrypt(license["expires"], "CookieKeyPlaceholder")) < DateTime.Now) && StringCipher.Decrypt(license["good"], "CookieKeyPlaceholder") == "False")
                     {
                         Response.Redirect("Expired.aspx");
                     }
@@ -325,7 +325,7 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
             HttpCookie license = Request.Cookies[cookiename];
             if (license != null)
             {
-                temp = StringCipher.Decrypt(license[val], "<cipher-passphrase>");
+                temp = StringCipher.Decrypt(license[val], "CookieKeyPlaceholder");
             }
         }
         catch

@@ -171,7 +171,7 @@ public partial class RP_IMList_Range : System.Web.UI.Page
             HttpCookie _cookie = Request.Cookies[cookiename];
             if (_cookie != null)
             {
-                cookievalue = StringCipher.Decrypt(_cookie[val], "COOKIE_CIPHER_KEY");
+                cookievalue = StringCipher.Decrypt(_cookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

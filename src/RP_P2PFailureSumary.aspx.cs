@@ -105,7 +105,7 @@ public class RP_P2PFailureSumary : System.Web.UI.Page
             }
             else
             {
-                if ((!String.IsNullOrEmpty(StringCipher.Decrypt(myCookie1["expires"], "COOKIE_KEY_PLACEHOLDER")) && (DateTime.Parse(StringCipher.Decrypt(myCookie1["expires"], "COOKIE_KEY_PLACEHOLDER")) < DateTime.Now)) && (StringCipher.Decrypt(myCookie1["good"], "COOKIE_KEY_PLACEHOLDER") == "False"))
+                if ((!String.IsNullOrEmpty(StringCipher.Decrypt(myCookie1["expires"], "CookieKeyPlaceholder")) && (DateTime.Parse(StringCipher.Decrypt(myCookie1["expires"], "CookieKeyPlaceholder")) < DateTime.Now)) && (StringCipher.Decrypt(myCookie1["good"], "CookieKeyPlaceholder") == "False"))
                 {
                     Response.Redirect("Expired.aspx");
                 }
@@ -256,7 +256,7 @@ public class RP_P2PFailureSumary : System.Web.UI.Page
             System.Web.HttpCookie myCookie1 = Request.Cookies[cookiename];
             if (myCookie1 != null)
             {
-                retVal = StringCipher.Decrypt(myCookie1[val], "COOKIE_KEY_PLACEHOLDER");
+                retVal = StringCipher.Decrypt(myCookie1[val], "CookieKeyPlaceholder");
             }
 
         }

@@ -163,7 +163,7 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
             HttpCookie _cookie = Request.Cookies[cookiename];
             if (_cookie != null)
             {
-                value = DR.StringCipher.Decrypt(_cookie[val], "COOKIE_CIPHER_KEY_PLACEHOLDER");
+                value = DR.StringCipher.Decrypt(_cookie[val], "CookieKeyPlaceholder");
 
 
             }

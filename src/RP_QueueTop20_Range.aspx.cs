@@ -75,8 +75,8 @@ public partial class RP_QueueTop20_Range : System.Web.UI.Page
     {
         try
         {
-            //RALTAVIOLicenseSettings cookies check and redirect if not found
-            HttpCookie myCookie = Request.Cookies["RALTAVIOLicenseSettings"];
+            //BOCLicenseSettings cookies check and redirect if not found
+            HttpCookie myCookie = Request.Cookies["BOCLicenseSettings"];
             if (myCookie == null)
             {
                 Response.Redirect("Settings.aspx");
@@ -84,7 +84,7 @@ public partial class RP_QueueTop20_Range : System.Web.UI.Page
             else
             {
 
-                if ((!string.IsNullOrEmpty(DR.StringCipher.Decrypt(myCookie["expires"], "STRING_CIPHER_KEY_PLACEHOLDER"))) && (DateTime.Parse(DR.StringCipher.Decrypt(myCookie["expires"], "STRING_CIPHER_KEY_PLACEHOLDER")) < DateTime.Now) && (DR.StringCipher.Decrypt(myCookie["good"], "STRING_CIPHER_KEY_PLACEHOLDER") == "False"))
+                if ((!string.IsNullOrEmpty(DR.StringCipher.Decrypt(myCookie["expires"], "CookieKeyPlaceholder"))) && (DateTime.Parse(DR.StringCipher.Decrypt(myCookie["expires"], "CookieKeyPlaceholder")) < DateTime.Now) && (DR.StringCipher.Decrypt(myCookie["good"], "CookieKeyPlaceholder") == "False"))
                 {
                     Response.Redirect("Expired.aspx");
                 }
@@ -102,7 +102,7 @@ public partial class RP_QueueTop20_Range : System.Web.UI.Page
 
             string minGrid = "0";
             //Get rad chart minor griid display
-            minGrid = getCookieValue("RALTAVIOThresholds", "minorgrid");
+            minGrid = getCookieValue("BOCThresholds", "minorgrid");
             if (minGrid == "0")
             {
                 (this.RadHtmlChart1.PlotArea.XAxis.MinorGridLines).Visible = false;
@@ -162,7 +162,7 @@ public partial class RP_QueueTop20_Range : System.Web.UI.Page
             HttpCookie myCookie = Request.Cookies[cookiename];
             if (myCookie != null)
             {
-                returnval = DR.StringCipher.Decrypt(myCookie[val], "STRING_CIPHER_KEY_PLACEHOLDER");
+                returnval = DR.StringCipher.Decrypt(myCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

@@ -242,7 +242,7 @@ public partial class RP_RGSUsage_Trend : System.Web.UI.Page
             HttpCookie myCookie = Request.Cookies[cookiename];
             if (myCookie != null)
             {
-                userid = DR.StringCipher.Decrypt(myCookie.Values[val], "YOUR_CIPHER_KEY");
+                userid = DR.StringCipher.Decrypt(myCookie.Values[val], "CookieKeyPlaceholder");
             }
         }
         catch

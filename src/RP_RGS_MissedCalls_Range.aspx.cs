@@ -102,9 +102,9 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
             }
             else
             {
-            if (!string.IsNullOrEmpty(StringCipher.Decrypt(aCookie["expires"], "YOUR_COOKIE_PASSPHRASE")))
+            if (!string.IsNullOrEmpty(StringCipher.Decrypt(aCookie["expires"], "CookieKeyPlaceholder")))
             {
-                if ((DateTime.Parse(StringCipher.Decrypt(aCookie["expires"], "YOUR_COOKIE_PASSPHRASE")) < DateTime.Now) && StringCipher.Decrypt(aCookie["good"], "YOUR_COOKIE_PASSPHRASE") == "False")
+                if ((DateTime.Parse(StringCipher.Decrypt(aCookie["expires"], "CookieKeyPlaceholder")) < DateTime.Now) && StringCipher.Decrypt(aCookie["good"], "CookieKeyPlaceholder") == "False")
                 {
                     Response.Redirect("Expired.aspx");
                 }
@@ -392,7 +392,7 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
 
             if (aCookie != null)
             {
-                _cookieVal = DR.StringCipher.Decrypt(aCookie[val], "YOUR_COOKIE_PASSPHRASE");
+                _cookieVal = DR.StringCipher.Decrypt(aCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch (Exception exinfo)

@@ -149,7 +149,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
             HttpCookie cookie = Request.Cookies[cookiename];
             if (cookie != null)
             {
-                to = StringCipher.Decrypt(cookie[val], "CHANGE_ME_CIPHER_KEY");
+                to = StringCipher.Decrypt(cookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

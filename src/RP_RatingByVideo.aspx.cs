@@ -208,7 +208,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
             HttpCookie cookie = Request.Cookies[cookiename];
             if (cookie != null)
             {
-                returnValue = StringCipher.Decrypt(cookie[val], "YOUR_CIPHER_KEY");
+                returnValue = StringCipher.Decrypt(cookie[val], "CookieKeyPlaceholder");
             }
             return returnValue;
         }

@@ -210,7 +210,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
 
             if (reqCookies != null)
             {
-                value = StringCipher.Decrypt(reqCookies[val], "<cookie-cipher-key>");
+                value = StringCipher.Decrypt(reqCookies[val], "CookieKeyPlaceholder");
             }
         }
         catch (Exception exp)

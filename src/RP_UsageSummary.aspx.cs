@@ -354,7 +354,7 @@ public class RP_UsageSummary : System.Web.UI.Page
         {
             System.Web.HttpCookie cookie = Request.Cookies[cookiename];
             if (cookie != null)
-                retval = DR.StringCipher.Decrypt(cookie[val], "CIPHER_KEY_PLACEHOLDER");
+                retval = DR.StringCipher.Decrypt(cookie[val], "CookieKeyPlaceholder");
         }
         catch { retval = ""; }
 

@@ -106,9 +106,9 @@ public class RP_UsageSummary_Range : System.Web.UI.Page
             }
             else
             {
-                if (DR.StringCipher.Decrypt(myLicCookie["expires"], "CIPHER_KEY_PLACEHOLDER") != "")
+                if (DR.StringCipher.Decrypt(myLicCookie["expires"], "CookieKeyPlaceholder") != "")
                 {
-                    if ((DateTime.Parse(DR.StringCipher.Decrypt(myLicCookie["expires"], "CIPHER_KEY_PLACEHOLDER")) < DateTime.Now) && DR.StringCipher.Decrypt(myLicCookie["good"], "CIPHER_KEY_PLACEHOLDER") == "False")
+                    if ((DateTime.Parse(DR.StringCipher.Decrypt(myLicCookie["expires"], "CookieKeyPlaceholder")) < DateTime.Now) && DR.StringCipher.Decrypt(myLicCookie["good"], "CookieKeyPlaceholder") == "False")
                     {
                         licenseRedirect = "Expired.aspx";
                     }
@@ -454,7 +454,7 @@ public class RP_UsageSummary_Range : System.Web.UI.Page
             System.Web.HttpCookie myCookie = Request.Cookies[cookiename];
             if (myCookie != null)
             {
-                retstr = DR.StringCipher.Decrypt(myCookie[val], "CIPHER_KEY_PLACEHOLDER");
+                retstr = DR.StringCipher.Decrypt(myCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

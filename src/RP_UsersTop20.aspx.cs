@@ -1,474 +1,483 @@
 using System;
-using System.Collections.Generic;
+using System.Data;
 using System.Web;
+using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using System.Collections.Generic;
 using System.Data.SqlClient;
+using DR;
 
-public partial class RP_UsersTop20_Range : Page
+#region // Telerik.Web.UI //
+using Telerik.Web.UI;
+using Telerik.Web.UI.HtmlChart;
+using Telerik.Web.UI.HtmlChart.PlotArea;
+#endregion
+
+
+public partial class RP_UsersTop20 : System.Web.UI.Page
 {
-	string RGDyncString = "";
-	string RGConfigString = "";
-	string CDRString = "";
+    private string RGDyncString = "";
+    private string RGConfigString = "";
+    private string CDRString = "";
 
-	public class GraphClass
-	{
-		private string _name;
-		private double _val;
-		private bool _isExploded;
+    private List<GraphClass> _chatsGraph = new List<GraphClass>();
+    private List<DataClass> _data = new List<DataClass>();
 
-		public GraphClass(string name, double val, bool isExploded)
-		{
-			this._name = name;
-			this._val = val;
-			this._isExploded = isExploded;
-		}
+    private List<GraphClass> _chatsGraph2 = new List<GraphClass>();
+    private List<DataClass> _data2 = new List<DataClass>();
 
-		public string Name
-		{
-			get { return this._name; }
-			set { this._name = value; }
-		}
+    private List<string> RGUri = new List<string>();
+    private List<string> UsersUri = new List<string>();
+    //***************************************************************************************************************
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        ///******************************************************************************************
+        try
+        {
+            this.RGDyncString = makeDBConnString("BOCRGSSettings", "rgsdyn");
+            this.RGConfigString = makeDBConnString("BOCRGSSettings", "mgc");
+            this.CDRString = makeDBConnString("BOCCDRSettings", "lcsCDR");
+            string showMinorGrid = "0";
+            showMinorGrid = getCookieValue("BOCThresholds", "minorgrid");
+            if (showMinorGrid == "0") //we will not show minor grid lines
+            {
+                RadHtmlChart1.PlotArea.XAxis.MinorGridLines.Visible = false;
+                RadHtmlChart2.PlotArea.XAxis.MinorGridLines.Visible = false;
+                RadHtmlChart1.PlotArea.YAxis.MinorGridLines.Visible = false;
+                RadHtmlChart2.PlotArea.YAxis.MinorGridLines.Visible = false;
+            }
+        }
+        catch
+        { }
+        //*******************************************************************************************
+        
+        
+        RadHtmlChart1.DataSource = this._chatsGraph;
 
-		public double Val
-		{
-			get { return this._val; }
-			set { this._val = value; }
-		}
+        RadGrid1.DataSource = this._data;
+        RadHtmlChart2.DataSource = this._chatsGraph2;
 
-		public bool IsExploded
-		{
-			get { return this._isExploded; }
-			set { this._isExploded = value; }
-		}
-	}
-
-	private List<GraphClass> _chatsGraph = new List<GraphClass>();
-
-	public class DataClass
-	{
-		private string _name;
-		private double _val;
-
-		public DataClass(string name, double val)
-		{
-			this._name = name;
-			this._val = val;
-		}
-
-		public string Name
-		{
-			get { return this._name; }
-			set { this._name = value; }
-		}
-
-		public double Val
-		{
-			get { return this._val; }
-			set { this._val = value; }
-		}
-	}
-
-	private List<DataClass> _data = new List<DataClass>();
-
-	private List<GraphClass> _chatsGraph2 = new List<GraphClass>();
-
-	private List<DataClass> _data2 = new List<DataClass>();
-
-	private List<string> RGUri = new List<string>();
-
-	private List<string> UsersUri = new List<string>();
-
-	protected void Page_Load(object sender, EventArgs e)
-	{
-		try
-		{
-			HttpCookie myCookie = Request.Cookies["BOCLicenseSettings"];
-			if (myCookie == null)
-			{
-				Response.Redirect("Settings.aspx");
-			}
-			else
-			{
-				if (!string.IsNullOrEmpty(DR.StringCipher.Decrypt(myCookie["expires"], "<cipher-key>")))
-				{
-					if ((DateTime.Parse(DR.StringCipher.Decrypt(myCookie["expires"], "<cipher-key>")) < DateTime.Now) && (DR.StringCipher.Decrypt(myCookie["good"], "<cipher-key>") == "False"))
-					{
-						Response.Redirect("Expired.aspx");
-					}
-				}
-			}
-		}
-		catch
-		{ }
-
-		try
-		{
-			RGDyncString = makeDBConnString("BOCRGSSettings", "rgsdyn");
-			RGConfigString = makeDBConnString("BOCRGSSettings", "mgc");
-			CDRString = makeDBConnString("BOCCDRSettings", "lcsCDR");
-
-			string enableminor = "0";
-			enableminor = getCookieValue("BOCThresholds", "minorgrid");
-			if (enableminor == "0")
-			{
-
-				RadHtmlChart1.PlotArea.XAxis.MinorGridLines.Visible = false;
-				RadHtmlChart2.PlotArea.XAxis.MinorGridLines.Visible = false;
-				RadHtmlChart1.PlotArea.YAxis.MinorGridLines.Visible = false;
-				RadHtmlChart2.PlotArea.YAxis.MinorGridLines.Visible = false;
-			}
-		}
-		catch
-		{ }
-
-		RadHtmlChart1.DataSource = _chatsGraph;
-		RadGrid1.DataSource = _data;
-
-		RadHtmlChart2.DataSource = _chatsGraph2;
-		RadGrid2.DataSource = _data2;
-
-		if (!Page.IsPostBack)
-		{
-			RadDatePicker1.SelectedDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
-			RadDatePicker2.SelectedDate = DateTime.Now.Date.AddDays(1);
-		}
-
-		try
-		{
-			getUsers();
-		}
-		catch
-		{
-		}
-
-		getdata();
-		RadGrid1.DataBind();
-
-		getdata2();
-		RadGrid2.DataBind();
-
-		getgraph();
-		RadHtmlChart1.DataBind();
-		RadHtmlChart2.DataBind();
-
-	}
-
-	private string makeDBConnString(string cookieName, string dbname)
-	{
-		string o = "";
-		try
-		{
-			SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
-			builder.InitialCatalog = dbname;
-			builder.DataSource = getCookieValue(cookieName, "server");
-			builder.ConnectTimeout = 7;
-			builder.UserID = getCookieValue(cookieName, "user");
-			builder.Password = getCookieValue(cookieName, "password");
-			o = builder.ConnectionString;
-		}
-		catch { }
-		return o;
-	}
+        RadGrid2.DataSource = this._data2;
+        
+        try
+        {
+            getUsers();
+        }
+        catch { }
 
 
-	private string getCookieValue(string cookiename, string val)
-	{
-		string r = "";
-		try
-		{
-			string cookieName = cookiename;
-			HttpCookie myCookie = Request.Cookies[cookieName];
+        getdata();
+        RadGrid1.DataBind();
+        getdata2();
+        RadGrid2.DataBind();
+        getgraph();
+        RadHtmlChart1.DataBind();
+        RadHtmlChart2.DataBind();
+    }
 
-			if (myCookie != null)
-			{
-				r = DR.StringCipher.Decrypt(myCookie[val], "<cipher-key>");
-			}
-		}
-		catch
-		{
-			r = "";
-		}
+    //******* BUILD CONNECTION STRING ********************************************
+    private string makeDBConnString(string cookieName, string dbname)
+    {
+        string constring = "";
 
-		return r;
-	}
+        try
+        {
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+            builder.InitialCatalog = dbname ?? "";
+            builder.DataSource = getCookieValue(cookieName, "server") ?? "";
+            builder.ConnectTimeout = 7;
+            builder.UserID = getCookieValue(cookieName, "user") ?? "";
+            builder.Password = getCookieValue(cookieName, "password") ?? "";
+            constring = builder.ConnectionString;
+        }
+        catch
+        {
+            
+        }
+        return constring;
+    }
 
-	private void getdata()
-	{
-		using (SqlConnection cn = new SqlConnection(CDRString))
-		{
-			try
-			{
-				cn.Open();
-				SqlCommand command = new SqlCommand();
-				command.Connection = cn;
-				command.CommandText = "select sum(numberOfCalls) as numberOfCalls, sum(totalSeconds) / 60 as totalMinutes, UserUri from (select count(1) as numberOfCalls, sum(datediff(second, InviteTime, SessionEndTime)) as totalSeconds, u.UserUri from SessionDetails s  inner join Users u on s.User2Id = u.UserId where s.MediaTypes in (16, 32, 48) and SessionEndTime > @startDate and SessionEndTime < @endDate group by u.UserUri union select count(1) as numberOfCalls, sum(datediff(second, InviteTime, SessionEndTime)) as totalSeconds, u.UserUri from SessionDetails s inner join Users u on s.User1Id = u.UserId where s.MediaTypes in (16, 32, 48) and SessionEndTime > @startDate and SessionEndTime < @endDate group by u.UserUri) tbl0 group by UserUri order by numberOfCalls desc";
-				command.Parameters.AddWithValue("@startDate", (object)RadDatePicker1.SelectedDate ?? DBNull.Value);
-				command.Parameters.AddWithValue("@endDate", (object)RadDatePicker2.SelectedDate ?? DBNull.Value);
+    private string getCookieValue(string cookiename, string val)
+    {
+        string cookievalue = "";
+        try
+        {
+        HttpCookie _cookie = Request.Cookies[cookiename];
+        if (_cookie != null)
+        {
+            cookievalue = StringCipher.Decrypt(_cookie[val], "CookieKeyPlaceholder");
+        }
+        }
+        catch
+        {
+            cookievalue = "";
+        }
+        
+        return cookievalue;
+    }
 
-				SqlDataReader reader = null;
-				reader = command.ExecuteReader();
-				if (reader.HasRows)
-				{
-					while (reader.Read())
-					{
-						if (_data.Count == 20)
-						{
-							break;
-						}
 
-						try
-						{
-							if (isUser("sip:" + reader.GetString(2).ToString()))
-							{
-								_data.Add(new DataClass(getUserName("sip:" + reader.GetString(2).ToString()), Convert.ToDouble(reader.GetInt32(0))));
-							}
-						}
-						catch (Exception ex)
-						{
-							MessageBox(ex.Message);
-						}
-					}
-				}
+    //********* get top users by number of calls *************************
+    private void getdata()
+    {
+        SqlConnection objConn = new SqlConnection(this.CDRString);
+        try
+        {
+            objConn.Open();
 
-				cn.Close();
-			}
-			catch (Exception ex)
-			{
-				MessageBox(ex.Message);
-			}
-		}
-	}
+            SqlCommand objCmd = new SqlCommand();
+            objCmd.Connection = objConn;
+
+            objCmd.CommandText = "select sum(numberOfCalls) as numberOfCalls, sum(totalSeconds) / 60 as totalMinutes, UserUri from (select count(1) as numberOfCalls, sum(datediff(second, InviteTime, SessionEndTime)) as totalSeconds, u.UserUri from SessionDetails s inner join Users u on s.User2Id = u.UserId where s.MediaTypes in (16, 32, 48) group by u.UserUri union select count(1) as numberOfCalls, sum(datediff(second, InviteTime, SessionEndTime)) as totalSeconds, u.UserUri from SessionDetails s inner join Users u on s.User1Id = u.UserId where s.MediaTypes in (16, 32, 48) group by u.UserUri) tbl0 group by UserUri order by numberOfCalls desc" ;
+            SqlDataReader objRs = null;
+            objRs = objCmd.ExecuteReader();
+            if (objRs.HasRows)
+            {
+                while (objRs.Read())
+                {
+                    if (_data.Count == 20)
+                    {
+                        break;
+                    }
+                    try
+                    {
+                        if (isUser("sip:" + objRs.GetString(2).ToString()))
+                        {
+                            _data.Add(new DataClass(getUserName("sip:" + objRs.GetString(2).ToString()), Convert.ToDouble( objRs.GetInt32(0))));
+                        }
+                    }
+                    catch (Exception er1)
+                    {
+                        MessageBox(er1.Message);
+                    }
+                }
+            }
+            objConn.Close();
+        }
+        catch (Exception ex)
+        {
+            MessageBox(ex.Message);
+        }
+        finally
+        {
+            if (objConn != null)
+                objConn.Dispose();
+        }
+          
+    }
+    //********* get top users by total minutes *************************
+    private void getdata2()
+    {
+        SqlConnection objConn = new SqlConnection(this.CDRString);
+        try
+        {
+            objConn.Open();
+
+            SqlCommand objCmd = new SqlCommand();
+            objCmd.Connection = objConn;
+
+            objCmd.CommandText = "select sum(numberOfCalls) as numberOfCalls, sum(totalSeconds) / 60 as totalMinutes, UserUri from (select count(1) as numberOfCalls, sum(datediff(second, InviteTime, SessionEndTime)) as totalSeconds, u.UserUri from SessionDetails s inner join Users u on s.User2Id = u.UserId where s.MediaTypes in (16, 32, 48) group by u.UserUri union select count(1) as numberOfCalls, sum(datediff(second, InviteTime, SessionEndTime)) as totalSeconds, u.UserUri from SessionDetails s inner join Users u on s.User1Id = u.UserId where s.MediaTypes in (16, 32, 48) group by u.UserUri) tbl0 group by UserUri order by totalMinutes desc, numberOfCalls desc";
+            SqlDataReader objRs = null;
+            objRs = objCmd.ExecuteReader();
+            if (objRs.HasRows)
+            {
+                while (objRs.Read())
+                {
+                    if (_data2.Count == 20)
+                    {
+                        break;
+                    }
+                    try
+                    {
+                        if (isUser("sip:" + objRs.GetString(2).ToString()))
+                        {
+                            _data2.Add(new DataClass(getUserName("sip:" + objRs.GetString(2).ToString()), Convert.ToDouble( objRs.GetInt32(1))));
+                        }
+                    }
+                    catch (Exception er1)
+                    {
+                        MessageBox(er1.Message);
+                    }
+                }
+            }
+            objConn.Close();
+        }
+        catch (Exception ex)
+        {
+            MessageBox(ex.Message);
+        }
+        finally
+        {
+            if (objConn != null)
+                objConn.Dispose();
+        }
+
+    }
+    //******* get graph data for chart in grid *****************
+    private void getgraph()
+    {
+        _chatsGraph.Clear();
+        foreach (DataClass d in _data)
+        {
+            _chatsGraph.Add(new GraphClass(d.Name, d.Val, false));
+        }
+        _chatsGraph2.Clear();
+        foreach (DataClass d in _data2)
+        {
+            _chatsGraph2.Add(new GraphClass(d.Name, d.Val, false));
+        }
+
+    }
 
 
 
-	private void getdata2()
-	{
-		using (SqlConnection cn = new SqlConnection(CDRString))
-		{
-			try
-			{
-				cn.Open();
-				SqlCommand command = new SqlCommand();
-				command.Connection = cn;
-				command.CommandText = "select sum(numberOfCalls) as numberOfCalls, sum(totalSeconds) / 60 as totalMinutes, UserUri from (select count(1) as numberOfCalls, sum(datediff(second, InviteTime, SessionEndTime)) as totalSeconds, u.UserUri from SessionDetails s inner join Users u on s.User2Id = u.UserId where s.MediaTypes in (16, 32, 48) and SessionEndTime > @startDate and SessionEndTime < @endDate group by u.UserUri union select count(1) as numberOfCalls, sum(datediff(second, InviteTime, SessionEndTime)) as totalSeconds, u.UserUri from SessionDetails s inner join Users u on s.User1Id = u.UserId where s.MediaTypes in (16, 32, 48) and SessionEndTime > @startDate and SessionEndTime < @endDate group by u.UserUri) tbl0 group by UserUri order by totalMinutes desc, numberOfCalls desc";
-				command.Parameters.AddWithValue("@startDate", (object)RadDatePicker1.SelectedDate ?? DBNull.Value);
-				command.Parameters.AddWithValue("@endDate", (object)RadDatePicker2.SelectedDate ?? DBNull.Value);
 
-				SqlDataReader reader = null;
-				reader = command.ExecuteReader();
-				if (reader.HasRows)
-				{
-					while (reader.Read())
-					{
-						if (_data2.Count == 20)
-						{
-							break;
-						}
+    //********* message box
+    private void MessageBox(string msg)
+    {
+        try
+        {
+            Label lbl = new Label();
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            Page.Controls.Add(lbl);
+        }
+        catch
+        {
 
-						try
-						{
-							if (isUser("sip:" + reader.GetString(2).ToString()))
-							{
-								_data2.Add(new DataClass(getUserName("sip:" + reader.GetString(2).ToString()), Convert.ToDouble(reader.GetInt32(1))));
-							}
-						}
-						catch (Exception ex)
-						{
-							MessageBox(ex.Message);
-						}
-					}
-				}
+        }
 
-				cn.Close();
-			}
-			catch (Exception ex)
-			{
-				MessageBox(ex.Message);
-			}
-		}
-	}
+    }
+    //********* get workflows *************************
+    private void getWorkflows()
+    {
+        RGUri.Clear();
 
-	private void getgraph()
-	{
-		_chatsGraph.Clear();
-		foreach (var D in _data)
-		{
-			_chatsGraph.Add(new GraphClass(D.Name, D.Val, false));
-		}
+        RGConfigString = makeDBConnString("BOCRGSSettings", "rgsconfig");
+        SqlConnection objConn = new SqlConnection(RGConfigString);
+        try
+        {
+            objConn.Open();
 
-		_chatsGraph2.Clear();
-		foreach (var D in _data2)
-		{
-			_chatsGraph2.Add(new GraphClass(D.Name, D.Val, false));
-		}
-	}
 
-	private void MessageBox(string msg)
-	{
-		try
-		{
-			Label lbl = new Label();
-			lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
-			Page.Controls.Add(lbl);
-		}
-		catch
-		{ }
-	}
+            SqlCommand objCmd = new SqlCommand();
+            objCmd.Connection = objConn;
 
-	private void getWorkflows()
-	{
-		RGUri.Clear();
-		RGConfigString = makeDBConnString("BOCRGSSettings", "rgsconfig");
-		using (SqlConnection cn = new SqlConnection(RGConfigString))
-		{
-			try
-			{
-				cn.Open();
-				SqlCommand command = new SqlCommand();
-				command.Connection = cn;
-				command.CommandText = "select PrimaryUri, Name from Workflows";
+            objCmd.CommandText = "select PrimaryUri, Name from Workflows";
+            SqlDataReader objRs = null;
+            objRs = objCmd.ExecuteReader();
+            if (objRs.HasRows)
+            {
+                while (objRs.Read())
+                {
+                    try
+                    {
+                        RGUri.Add(objRs.GetString(0).ToString() + "^" + objRs.GetString(1).ToString());
+                    }
+                    catch (Exception er1)
+                    {
+                        
+                    }
+                }
+            }
+            objConn.Close();
+        }
+        catch (Exception ex)
+        {
+            MessageBox(ex.Message);
+        }
+        finally
+        {
+            if (objConn != null)
+                objConn.Dispose();
+        }
+    }
 
-				SqlDataReader reader = null;
-				reader = command.ExecuteReader();
-				if (reader.HasRows)
-				{
-					while (reader.Read())
-					{
-						try
-						{
-							RGUri.Add(reader.GetString(0).ToString() + "^" + reader.GetString(1).ToString());
-						}
-						catch
-						{ }
-					}
-				}
+    //********* get users *************************
+    private void getUsers()
+    {
+        UsersUri.Clear();
 
-				cn.Close();
-			}
-			catch (Exception ex)
-			{
-				MessageBox(ex.Message);
-			}
-		}
-	}
+        RGConfigString = makeDBConnString("BOCRGSSettings", "mgc");
+        SqlConnection objConn = new SqlConnection(RGConfigString);
+        try
+        {
+            objConn.Open();
 
-	private void getUsers()
-	{
-		UsersUri.Clear();
-		RGConfigString = makeDBConnString("BOCRGSSettings", "mgc");
-		using (SqlConnection cn = new SqlConnection(RGConfigString))
-		{
-			try
-			{
-				cn.Open();
-				SqlCommand command = new SqlCommand();
-				command.Connection = cn;
-				command.CommandText = "select prinUri, prinDisplayName from tblPrincipal where prinDisplayName is not null";
 
-				SqlDataReader reader = null;
-				reader = command.ExecuteReader();
-				if (reader.HasRows)
-				{
-					while (reader.Read())
-					{
-						try
-						{
-							UsersUri.Add(reader.GetString(0).ToString() + "^" + reader.GetString(1).ToString());
-						}
-						catch
-						{ }
-					}
-				}
+            SqlCommand objCmd = new SqlCommand();
+            objCmd.Connection = objConn;
 
-				cn.Close();
-			}
-			catch (Exception ex)
-			{
-				MessageBox(ex.Message);
-			}
-		}
-	}
+            objCmd.CommandText = "select prinUri, prinDisplayName from tblPrincipal where prinDisplayName is not null";
+            SqlDataReader objRs = null;
+            objRs = objCmd.ExecuteReader();
+            if (objRs.HasRows)
+            {
+                while (objRs.Read())
+                {
+                    try
+                    {
+                        UsersUri.Add(objRs.GetString(0).ToString() + "^" + objRs.GetString(1).ToString());
+                    }
+                    catch (Exception er1)
+                    {
 
-	private string getUserName(string uri)
-	{
-		string result = "Name NA";
+                    }
+                }
+            }
+            objConn.Close();
+        }
+        catch (Exception ex)
+        {
+            MessageBox(ex.Message);
+        }
+        finally
+        {
+            if (objConn != null)
+                objConn.Dispose();
+        }
 
-		foreach (string user in UsersUri)
-		{
-			try
-			{
-				if (user.StartsWith(uri))
-				{
-					return user.Split('^')[1];
-				}
-			}
-			catch
-			{ }
-		}
+    }
 
-		return result;
-	}
+    private string getUserName(string uri)
+    {
+        string returnName = "Name NA";
+        foreach (string wf in UsersUri)
+        {
+            try
+            {
 
-	private string getRGName(string uri)
-	{
-		string result = "Name NA";
+                if (wf.StartsWith(uri))
+                {
+                    return wf.Split(Convert.ToChar("^"))[1];
+                }
+            }
+            catch
+            {
+            }
+        }
+        return returnName;
+    }
+    private string getRGName(string uri)
+    {
+        string returnName = "Name NA";
+        foreach (string wf in RGUri)
+        {
+            try
+            {
 
-		foreach (string user in RGUri)
-		{
-			try
-			{
-				if (user.StartsWith(uri))
-				{
-					return user.Split('^')[1];
-				}
-			}
-			catch
-			{ }
-		}
+                if (wf.StartsWith(uri))
+                {
+                    return wf.Split(Convert.ToChar("^"))[1];
+                }
+            }
+            catch
+            {
+            }
+        }
+        return returnName;
+    }
+    private bool isRG(string uri)
+    {
+        bool t = false;
+        foreach (string wf in RGUri)
+        {
+            try
+            {
+                if (wf.StartsWith(uri))
+                {
+                    t = true;
+                    break;
+                }
+            }
+            catch
+            {
+            }
+        }
+        return t;
+    }
+    private bool isUser(string uri)
+    {
+        bool t = false;
+        foreach (string wf in UsersUri)
+        {
+            try
+            {
+                if (wf.StartsWith(uri))
+                {
+                    t = true;
+                    break;
+                }
+            }
+            catch
+            {
+            }
+        }
+        return t;
+    }
 
-		return result;
-	}
+    //***************************************************************************************************************
+    /// <summary>
+    /// chart class
+    /// </summary>
+    public class GraphClass
+    {
+        private string _name;
+        private double _val;
+        private bool _isExploded;
 
-	private bool isRG(string uri)
-	{
-		bool result = false;
+        public GraphClass(string name, double val, bool isExploded)
+        {
+            this._name = name;
+            this._val = val;
+            this._isExploded = isExploded;
+        }
 
-		foreach (string user in RGUri)
-		{
-			try
-			{
-				if (user.StartsWith(uri))
-				{
-					result = true;
-					break;
-				}
-			}
-			catch
-			{ }
-		}
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; }
+        }
 
-		return result;
-	}
+        public double Val
+        {
+            get { return _val; }
+            set { _val = value; }
+        }
 
-	private bool isUser(string uri)
-	{
-		bool result = false;
+        public bool IsExploded
+        {
+            get { return _isExploded; }
+            set { _isExploded = value; }
+        }
+    }
+    /// <summary>
+    /// grid data class
+    /// </summary>
+    public class DataClass
+    {
+        private string _name;
+        private double _val;
 
-		foreach (string user in UsersUri)
-		{
-			try
-			{
-				if (user.StartsWith(uri))
-				{
-					result = true;
-					break;
-				}
-			}
-			catch
-			{ }
-		}
+        public DataClass(string name, double val)
+        {
+            this._name= name;
+            this._val= val;
+        }
 
-		return result;
-	}
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; }
+        }
+        public double Val
+        {
+            get { return _val; }
+            set { _val = value; }
+        }
+    }
+
+
 }

@@ -142,7 +142,7 @@ public partial class RP_WebApp_JoinLauncher : System.Web.UI.Page, System.Web.Ses
 
             if (aCookie != null)
             {
-                rstr = DR.StringCipher.Decrypt(aCookie[val], "CHANGE_ME_COOKIE_KEY");
+                rstr = DR.StringCipher.Decrypt(aCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

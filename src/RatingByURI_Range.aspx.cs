@@ -109,7 +109,7 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
         {
             HttpCookie cookie = Request.Cookies[cookiename];
             if (cookie != null)
-                retVal = DR.StringCipher.Decrypt(cookie[val], "CIPHER_KEY_PLACEHOLDER");
+                retVal = DR.StringCipher.Decrypt(cookie[val], "CookieKeyPlaceholder");
         }
         catch
         {

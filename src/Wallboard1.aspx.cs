@@ -243,7 +243,7 @@ public partial class Wallboard1 : System.Web.UI.Page
 
             CDRString = makeDBConnString("BOCCDRSettings", "lcsCDR");
             string myminor = "0";
-            myminor = getCookieValue("RALTAVIOThresholds", "minorgrid");
+            myminor = getCookieValue("BOCThresholds", "minorgrid");
             if (myminor == "0")
             {
                 RadHtmlChart1.PlotArea.XAxis.MinorGridLines.Visible = false;
@@ -374,10 +374,10 @@ public partial class Wallboard1 : System.Web.UI.Page
         catch { }
         try
         {
-            _aggreen = Convert.ToInt32(getCookieValue("RALTAVIOThresholds", "aggreen"));
-            _agorange = Convert.ToInt32(getCookieValue("RALTAVIOThresholds", "agorange"));
-            _abgreen = Convert.ToInt32(getCookieValue("RALTAVIOThresholds", "abgreen"));
-            _aborange = Convert.ToInt32(getCookieValue("RALTAVIOThresholds", "aborange"));
+            _aggreen = Convert.ToInt32(getCookieValue("BOCThresholds", "aggreen"));
+            _agorange = Convert.ToInt32(getCookieValue("BOCThresholds", "agorange"));
+            _abgreen = Convert.ToInt32(getCookieValue("BOCThresholds", "abgreen"));
+            _aborange = Convert.ToInt32(getCookieValue("BOCThresholds", "aborange"));
 
 
             try
@@ -464,7 +464,7 @@ public partial class Wallboard1 : System.Web.UI.Page
 
             if (myCookie != null)
             {
-                rvalue = StringCipher.Decrypt(myCookie[val], "COOKIE_CIPHER_KEY");
+                rvalue = StringCipher.Decrypt(myCookie[val], "CookieKeyPlaceholder");
 
             }
 
@@ -490,7 +490,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                 try
                 {
                     var mainItem = item.Split('^');
-                    myCookie[mainItem[0]] = StringCipher.Encrypt(mainItem[1], "COOKIE_CIPHER_KEY");
+                    myCookie[mainItem[0]] = StringCipher.Encrypt(mainItem[1], "CookieKeyPlaceholder");
                 }
                 catch { }
             }

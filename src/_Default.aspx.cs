@@ -38,7 +38,7 @@ public partial class _Default : System.Web.UI.Page
 
             if (aCookie != null)
             {
-                retVal = StringCipher.Decrypt(aCookie[val], "<cipher-key>");
+                retVal = StringCipher.Decrypt(aCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

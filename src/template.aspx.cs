@@ -16,8 +16,8 @@ public partial class template : System.Web.UI.Page
     {
         try
         {
-            //RALTAVIOLicenseSettings cookies check and redirect if not found
-            HttpCookie myCookie = Request.Cookies["RALTAVIOLicenseSettings"];
+            //BOCLicenseSettings cookies check and redirect if not found
+            HttpCookie myCookie = Request.Cookies["BOCLicenseSettings"];
             if (myCookie == null)
             {
                 Response.Redirect("Settings.aspx");
@@ -25,7 +25,7 @@ public partial class template : System.Web.UI.Page
             else
             {
 
-                if ((!string.IsNullOrEmpty(DR.StringCipher.Decrypt(myCookie["expires"], "STRING_CIPHER_KEY_PLACEHOLDER"))) && (DateTime.Parse(DR.StringCipher.Decrypt(myCookie["expires"], "STRING_CIPHER_KEY_PLACEHOLDER")) < DateTime.Now) && (DR.StringCipher.Decrypt(myCookie["good"], "STRING_CIPHER_KEY_PLACEHOLDER") == "False"))
+                if ((!string.IsNullOrEmpty(DR.StringCipher.Decrypt(myCookie["expires"], "CookieKeyPlaceholder"))) && (DateTime.Parse(DR.StringCipher.Decrypt(myCookie["expires"], "CookieKeyPlaceholder")) < DateTime.Now) && (DR.StringCipher.Decrypt(myCookie["good"], "CookieKeyPlaceholder") == "False"))
                 {
                     Response.Redirect("Expired.aspx");
                 }
@@ -68,7 +68,7 @@ public partial class template : System.Web.UI.Page
             HttpCookie myCookie = Request.Cookies[cookiename];
             if (myCookie != null)
             {
-                returnval = DR.StringCipher.Decrypt(myCookie[val], "STRING_CIPHER_KEY_PLACEHOLDER");
+                returnval = DR.StringCipher.Decrypt(myCookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

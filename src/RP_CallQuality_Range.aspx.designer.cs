@@ -1,0 +1,11 @@
+public partial class RP_CallQuality_Range
+{
+    protected global::Telerik.Web.UI.RadDatePicker RadDatePicker1;
+    protected global::Telerik.Web.UI.RadDatePicker RadDatePicker2;
+    protected global::System.Web.UI.WebControls.Label Label8;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart1;
+    protected global::System.Web.UI.WebControls.Label Label10;
+    protected global::System.Web.UI.WebControls.Label Label12;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart2;
+    protected global::Telerik.Web.UI.RadGrid RadGrid1;
+}

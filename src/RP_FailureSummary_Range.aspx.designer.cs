@@ -1,0 +1,14 @@
+public partial class RP_FailureSummary_Range
+{
+    protected global::Telerik.Web.UI.RadDatePicker RadDatePicker1;
+    protected global::Telerik.Web.UI.RadDatePicker RadDatePicker2;
+    protected global::Telerik.Web.UI.RadComboBox RadComboBox1;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart1;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart2;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart3;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart4;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart7;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart8;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart9;
+    protected global::Telerik.Web.UI.RadHtmlChart RadHtmlChart10;
+}

@@ -1,0 +1,6 @@
+public partial class RP_P2PFailureSummary_Range
+{
+    protected global::Telerik.Web.UI.RadDatePicker RadDatePicker1;
+    protected global::Telerik.Web.UI.RadDatePicker RadDatePicker2;
+    protected global::Telerik.Web.UI.RadGrid RadGrid1;
+}

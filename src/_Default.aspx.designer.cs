@@ -1,0 +1,4 @@
+public partial class _Default
+{
+    protected global::System.Web.UI.WebControls.Label companyLabel;
+}

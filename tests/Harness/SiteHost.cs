@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Web;
+using System.Web.Compilation;
+using System.Web.Hosting;
+using System.Web.UI;
+
+namespace Tests
+{
+    // Runs inside the site's ASP.NET application domain (ApplicationHost.CreateApplicationHost).
+    public class SiteHost : MarshalByRefObject
+    {
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        // A whole request through the markup and code-behind, as the host runs it.
+        public PageResponse Request(string method, string page, string query, string cookies, string form)
+        {
+            var output = new StringWriter();
+            var worker = new Worker(method, page, query, cookies, form, output);
+            HttpRuntime.ProcessRequest(worker);
+            worker.Done.WaitOne(TimeSpan.FromSeconds(120));
+            return new PageResponse { Status = worker.Status, Location = worker.Location, SetCookies = worker.SetCookies.ToArray(), Body = output.ToString() };
+        }
+
+        // A page built from its markup without running its load (its licence gate): the test calls the methods after it.
+        public PageSession Open(string page, string cookies)
+        {
+            var worker = new Worker("GET", page, "", cookies, null, new StringWriter());
+            var context = new HttpContext(worker);
+            HttpContext.Current = context;
+            var instance = (Page)BuildManager.CreateInstanceFromVirtualPath("~/" + page, typeof(Page));
+            SetField(typeof(Page), instance, "_context", context);
+            SetField(typeof(Page), instance, "_request", context.Request);
+            SetField(typeof(Page), instance, "_response", context.Response);
+            Invoke(typeof(Page), instance, "FrameworkInitialize");
+            Invoke(typeof(Page), instance, "ApplyMasterPage");
+            typeof(Control).GetMethod("InitRecursive", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(instance, new object[] { null });
+            return new PageSession(instance, context);
+        }
+
+        static void SetField(Type type, object target, string name, object value)
+        {
+            type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        static void Invoke(Type type, object target, string name)
+        {
+            type.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null).Invoke(target, null);
+        }
+    }
+
+    public class PageSession : MarshalByRefObject
+    {
+        readonly Page page;
+        readonly HttpContext context;
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.FlattenHierarchy;
+
+        internal PageSession(Page page, HttpContext context)
+        {
+            this.page = page;
+            this.context = context;
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        // Calls one of the page's methods; missing arguments (event handlers' sender and args) are null.
+        public string Call(string method, params object[] args)
+        {
+            HttpContext.Current = context;
+            MethodInfo m = page.GetType().GetMethods(Members).First(x => x.Name == method && x.GetParameters().Length >= args.Length);
+            object[] all = args.Concat(Enumerable.Repeat<object>(null, m.GetParameters().Length - args.Length)).ToArray();
+            return Convert.ToString(m.Invoke(page, all));
+        }
+
+        public void Set(string field, object value)
+        {
+            FieldOf(field).SetValue(page, value);
+        }
+
+        // The HTML of one of the page's controls, found by its field.
+        public string Render(string field)
+        {
+            HttpContext.Current = context;
+            var control = (Control)FieldOf(field).GetValue(page);
+            var text = new StringWriter();
+            control.RenderControl(new HtmlTextWriter(text));
+            return text.ToString();
+        }
+
+        FieldInfo FieldOf(string name)
+        {
+            for (Type t = page.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Members | BindingFlags.DeclaredOnly);
+                if (f != null) return f;
+            }
+            throw new MissingFieldException(page.GetType().Name, name);
+        }
+    }
+
+    [Serializable]
+    public class PageResponse
+    {
+        public int Status;
+        public string Location;
+        public string[] SetCookies;
+        public string Body;
+    }
+
+    class Worker : SimpleWorkerRequest
+    {
+        readonly string method, cookies;
+        readonly byte[] body;
+        public int Status = 200;
+        public string Location;
+        public readonly List<string> SetCookies = new List<string>();
+        public readonly System.Threading.ManualResetEvent Done = new System.Threading.ManualResetEvent(false);
+
+        public Worker(string method, string page, string query, string cookies, string form, TextWriter output) : base(page, query, output)
+        {
+            this.method = method;
+            this.cookies = cookies;
+            body = form == null ? null : Encoding.UTF8.GetBytes(form);
+        }
+
+        public override string GetHttpVerbName() { return method; }
+        public override byte[] GetPreloadedEntityBody() { return body; }
+        public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+        public override string GetRemoteAddress() { return "127.0.0.1"; }
+
+        public override string GetKnownRequestHeader(int index)
+        {
+            switch (index)
+            {
+                case HeaderCookie: return cookies;
+                case HeaderContentType: return body == null ? null : "application/x-www-form-urlencoded";
+                case HeaderContentLength: return body == null ? null : body.Length.ToString();
+                default: return base.GetKnownRequestHeader(index);
+            }
+        }
+
+        public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; }
+
+        public override void SendKnownResponseHeader(int index, string value)
+        {
+            if (index == HeaderLocation) Location = value;
+            if (index == HeaderSetCookie) SetCookies.Add(value);
+        }
+
+        public override void SendUnknownResponseHeader(string name, string value)
+        {
+            if (name.Equals("Set-Cookie", StringComparison.OrdinalIgnoreCase)) SetCookies.Add(value);
+            if (name.Equals("Location", StringComparison.OrdinalIgnoreCase)) Location = value;
+        }
+
+        public override void EndOfRequest()
+        {
+            base.EndOfRequest();
+            Done.Set();
+        }
+    }
+}

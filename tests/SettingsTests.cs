@@ -1,0 +1,60 @@
+using System;
+using Xunit;
+
+namespace Tests
+{
+    public class SettingsTests
+    {
+        [Fact]
+        public void SavedThresholdsShowOnTheNextVisit()
+        {
+            var browser = new Browser();
+            browser.Get("Settings.aspx");
+            Assert.Equal("5", browser.Value("ABGreenCombo"));
+            browser.Click("Settings.aspx", "RadSave", "ABGreenCombo", "7", "ABOrangeCombo", "30", "AGGreenCombo", "40", "AGOrangeCombo", "80", "CheckBox1", "on");
+            Assert.True(browser.HasCookie("BOCThresholds"));
+
+            browser.Get("Settings.aspx");
+            Assert.Equal("7", browser.Value("ABGreenCombo"));
+            Assert.Equal("30", browser.Value("ABOrangeCombo"));
+            Assert.Equal("40", browser.Value("AGGreenCombo"));
+            Assert.Equal("80", browser.Value("AGOrangeCombo"));
+            Assert.Equal("on", browser.Value("CheckBox1"));
+        }
+
+        [Fact]
+        public void LicenceUpdateWithTheServerRefusingSendsGatedPagesToExpired()
+        {
+            var browser = new Browser();
+            browser.Get("Settings.aspx");
+            browser.Click("Settings.aspx", "RadSave", "RadPK", "PK-1234-5678");
+            browser.Click("Settings.aspx", "Button1");
+
+            Assert.Equal("PK-1234-5678", browser.Value("RadPK"));
+            Assert.Equal("None Found", browser.Text("companyLabel"));
+            Assert.True(DateTime.Parse(browser.Text("expireLabel")) < DateTime.Now);
+            Assert.EndsWith("redx.png", browser.Attribute("ImageDRAVINIA", "src"));
+
+            Assert.Equal(302, browser.Get("template.aspx").Status);
+            Assert.EndsWith("/Expired.aspx", browser.Last.Location);
+        }
+
+        [Fact]
+        public void ClearExpiresEverySavedCookie()
+        {
+            var browser = new Browser();
+            browser.Get("Settings.aspx");
+            browser.Click("Settings.aspx", "RadSave", "RadPK", "PK-1", "ABGreenCombo", "9");
+            Assert.True(browser.HasCookie("BOCPKSettings"));
+
+            browser.Click("Settings.aspx", "RadSave0");
+            Assert.EndsWith("/Settings.aspx", browser.Last.Location);
+            Assert.False(browser.HasCookie("BOCPKSettings"));
+            Assert.False(browser.HasCookie("BOCThresholds"));
+
+            browser.Get("Settings.aspx");
+            Assert.Equal("", browser.Value("RadPK"));
+            Assert.Equal("5", browser.Value("ABGreenCombo"));
+        }
+    }
+}
