@@ -1,17 +1,24 @@
 #!/usr/bin/env bash
-# Builds the site if needed and serves it on 127.0.0.1: fastcgi-mono-server4 behind nginx.
-# Settings: SITE_PORT (default 8080), FASTCGI_PORT (default 9000). Stop with Ctrl+C.
+# Builds if needed, starts the SQL Server stand-in and serves the site on 127.0.0.1: fastcgi-mono-server4 behind nginx.
+# Settings: SITE_PORT (default 8080), FASTCGI_PORT (default 9000), SQL_PORT (default 1433),
+# SQL_USER and SQL_PASSWORD (the stand-in's one login, default reports / Rep0rts!). Stop with Ctrl+C.
 set -euo pipefail
 root=$(cd "$(dirname "$0")" && pwd)
 SITE_PORT=${SITE_PORT:-8080}
 FASTCGI_PORT=${FASTCGI_PORT:-9000}
+SQL_PORT=${SQL_PORT:-1433}
+SQL_USER=${SQL_USER:-reports}
+SQL_PASSWORD=${SQL_PASSWORD:-Rep0rts!}
 run=$(mktemp -d /tmp/site-run.XXXXXX)
 export MONO_IOMAP=all
 
-[ -f "$root/src/bin/Site.dll" ] || dotnet build "$root/Site.slnx" -v q
+[ -f "$root/src/bin/Site.dll" ] && [ -f "$root/stubs/SqlServer/bin/SqlServer.dll" ] || dotnet build "$root/Site.slnx" -v q
 
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null; rm -rf "$run"' EXIT
+
+dotnet "$root/stubs/SqlServer/bin/SqlServer.dll" --port "$SQL_PORT" --user "$SQL_USER" --password "$SQL_PASSWORD" --data "$run/sql" > "$run/sql.log" 2>&1 &
+pids+=($!)
 
 fastcgi-mono-server4 /applications=/:"$root/src" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" > "$run/fastcgi.log" 2>&1 &
 pids+=($!)
@@ -48,4 +55,5 @@ nginx -c "$run/nginx.conf" &
 pids+=($!)
 
 echo "Site: http://127.0.0.1:$SITE_PORT/Default.aspx"
+echo "SQL Server stand-in: server 127.0.0.1,$SQL_PORT  user $SQL_USER  password $SQL_PASSWORD (enter these on Settings.aspx)"
 wait -n

@@ -56,5 +56,42 @@ namespace Tests
             Assert.Equal("", browser.Value("RadPK"));
             Assert.Equal("5", browser.Value("ABGreenCombo"));
         }
+
+        [Fact]
+        public void ServerTestAndSaveShowsTheTickAndKeepsTheServers()
+        {
+            var browser = new Browser().WithServers();
+            Assert.EndsWith("greencheck.png", browser.Attribute("ImageARC", "src"));
+            Assert.DoesNotContain("window.alert", browser.Last.Body);
+
+            browser.Get("Settings.aspx");
+            foreach (string part in new[] { "RTC", "CDR", "ARC" })
+            {
+                Assert.Equal(SqlStandIn.Server, browser.Value("Rad" + part + "Instance"));
+                Assert.Equal(SqlStandIn.User, browser.Value("Rad" + part + "User"));
+                Assert.EndsWith("greencheck.png", browser.Attribute("Image" + part, "src"));
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordOrServerShowsTheRedCross()
+        {
+            var browser = new Browser();
+            browser.Get("Settings.aspx");
+            browser.Click("Settings.aspx", "RadCDRTest", "RadCDRInstance", SqlStandIn.Server, "RadCDRUser", SqlStandIn.User, "RadCDRPassword", "wrong");
+            Assert.EndsWith("redx.png", browser.Attribute("ImageCDR", "src"));
+            Assert.Contains("Login failed for user", browser.Last.Body);
+
+            browser.Click("Settings.aspx", "RadButtonRTC", "RadRTCInstance", "no-such-server.invalid", "RadRTCUser", SqlStandIn.User, "RadRTCPassword", SqlStandIn.Password);
+            Assert.EndsWith("redx.png", browser.Attribute("ImageRTC", "src"));
+        }
+
+        [Fact]
+        public void LicenceUpdateCountsTheAddressBookUsers()
+        {
+            PageSession settings = new Browser().Open("Settings.aspx");
+            string users = settings.Call("GetUserCount", SqlStandIn.Server, "rtcab", SqlStandIn.User, SqlStandIn.Password);
+            Assert.Equal("10", users);
+        }
     }
 }

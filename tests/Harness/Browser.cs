@@ -67,6 +67,16 @@ namespace Tests
             return Keep(host.Value.Request("POST", page, "", CookieHeader, form));
         }
 
+        // Saves the SQL Server stand-in as the RTC, CDR and archive server on the Settings page, as a user does.
+        public Browser WithServers()
+        {
+            Get("Settings.aspx");
+            foreach (string part in new[] { "RTC", "CDR", "ARC" })
+                Click("Settings.aspx", part == "RTC" ? "RadButtonRTC" : "Rad" + part + "Test",
+                    "Rad" + part + "Instance", SqlStandIn.Server, "Rad" + part + "User", SqlStandIn.User, "Rad" + part + "Password", SqlStandIn.Password);
+            return this;
+        }
+
         public PageSession Open(string page)
         {
             return host.Value.Open(page, CookieHeader);

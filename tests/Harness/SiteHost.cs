@@ -77,7 +77,7 @@ namespace Tests
         public string Call(string method, params object[] args)
         {
             HttpContext.Current = context;
-            MethodInfo m = page.GetType().GetMethods(Members).First(x => x.Name == method && x.GetParameters().Length >= args.Length);
+            MethodInfo m = Hierarchy().SelectMany(t => t.GetMethods(Members | BindingFlags.DeclaredOnly)).First(x => x.Name == method && x.GetParameters().Length >= args.Length);
             object[] all = args.Concat(Enumerable.Repeat<object>(null, m.GetParameters().Length - args.Length)).ToArray();
             return Convert.ToString(m.Invoke(page, all));
         }
@@ -99,12 +99,14 @@ namespace Tests
 
         FieldInfo FieldOf(string name)
         {
-            for (Type t = page.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Members | BindingFlags.DeclaredOnly);
-                if (f != null) return f;
-            }
-            throw new MissingFieldException(page.GetType().Name, name);
+            FieldInfo field = Hierarchy().Select(t => t.GetField(name, Members | BindingFlags.DeclaredOnly)).FirstOrDefault(f => f != null);
+            if (field == null) throw new MissingFieldException(page.GetType().Name, name);
+            return field;
+        }
+
+        IEnumerable<Type> Hierarchy()
+        {
+            for (Type t = page.GetType(); t != null; t = t.BaseType) yield return t;
         }
     }
 
