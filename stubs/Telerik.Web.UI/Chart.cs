@@ -23,11 +23,11 @@ namespace Telerik.Web.UI
 
         public object DataSource { get; set; }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public PlotAreaSettings PlotArea { get; private set; }
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public PlotAreaSettings PlotArea { get; }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public ChartTitle ChartTitle { get; private set; }
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public ChartTitle ChartTitle { get; }
 
         public override void DataBind()
         {
@@ -50,7 +50,8 @@ namespace Telerik.Web.UI
             return value is IFormattable ? ((IFormattable)value).ToString("0.##", CultureInfo.InvariantCulture) : Convert.ToString(value);
         }
 
-        protected override void OnPreRender(EventArgs e)
+        // Each series as its name followed by label, value pairs: the bound points, or the items added in code.
+        string[][] Tables()
         {
             var tables = new List<string[]>();
             foreach (SeriesBase series in PlotArea.Series)
@@ -66,13 +67,20 @@ namespace Telerik.Web.UI
                 if (points != null)
                     tables.Add(new[] { series.Name ?? "" }.Concat(points.SelectMany(p => p)).ToArray());
             }
-            if (tables.Count > 0) ViewState["Tables"] = tables.ToArray();
+            return tables.ToArray();
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            string[][] tables = Tables();
+            if (tables.Length > 0) ViewState["Tables"] = tables;
             base.OnPreRender(e);
         }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
-            foreach (string[] table in (string[][])ViewState["Tables"] ?? new string[0][])
+            string[][] tables = Tables();
+            foreach (string[] table in tables.Length > 0 ? tables : (string[][])ViewState["Tables"] ?? tables)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "chartSeries");
                 writer.RenderBeginTag(HtmlTextWriterTag.Table);
@@ -102,8 +110,8 @@ namespace Telerik.Web.UI
             LabelsAppearance = new SeriesLabels();
         }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public SeriesLabels LabelsAppearance { get; private set; }
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public SeriesLabels LabelsAppearance { get; }
     }
 
     public class BarSeries : SeriesBase
@@ -113,7 +121,7 @@ namespace Telerik.Web.UI
             SeriesItems = new List<CategorySeriesItem>();
         }
 
-        public List<CategorySeriesItem> SeriesItems { get; private set; }
+        public List<CategorySeriesItem> SeriesItems { get; }
     }
 
     public class PieSeries : SeriesBase { }
@@ -158,14 +166,14 @@ namespace Telerik.Web.UI.HtmlChart.PlotArea
             Series = new List<SeriesBase>();
         }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public Axis XAxis { get; private set; }
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public Axis XAxis { get; }
+
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public Axis YAxis { get; }
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
-        public Axis YAxis { get; private set; }
-
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public List<SeriesBase> Series { get; private set; }
+        public List<SeriesBase> Series { get; }
     }
 
     public class Axis
@@ -179,13 +187,13 @@ namespace Telerik.Web.UI.HtmlChart.PlotArea
 
         public string DataLabelsField { get; set; }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public AxisGridLines MinorGridLines { get; private set; }
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public AxisGridLines MinorGridLines { get; }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public AxisLabels LabelsAppearance { get; private set; }
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public AxisLabels LabelsAppearance { get; }
 
-        public List<AxisItem> Items { get; private set; }
+        public List<AxisItem> Items { get; }
     }
 
     public class AxisGridLines
@@ -215,8 +223,8 @@ namespace Telerik.Web.UI.HtmlChart.PlotArea
         public string DataFieldY { get; set; }
         public string NameField { get; set; }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public Telerik.Charting.TooltipsAppearance TooltipsAppearance { get; private set; }
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public Telerik.Charting.TooltipsAppearance TooltipsAppearance { get; }
 
         internal List<string[]> Points { get; set; }
     }

@@ -57,8 +57,8 @@ namespace Telerik.Web.UI
 
         public bool AutoPostBack { get; set; }
         public string Skin { get; set; }
-        public AnimationSettings ExpandAnimation { get; private set; }
-        public AnimationSettings CollapseAnimation { get; private set; }
+        public AnimationSettings ExpandAnimation { get; }
+        public AnimationSettings CollapseAnimation { get; }
 
         public event EventHandler<RadComboBoxSelectedIndexChangedEventArgs> SelectedIndexChanged;
 

@@ -1,5 +1,6 @@
 // Stand-in for the Telerik UI library: the linear gauge, a renderer; it renders its pointer value and its ranges.
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Web.UI;
@@ -16,11 +17,11 @@ namespace Telerik.Web.UI
             Pointer = new GaugePointer();
         }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public GaugeScale Scale { get; private set; }
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public GaugeScale Scale { get; }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public GaugePointer Pointer { get; private set; }
+        [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public GaugePointer Pointer { get; }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
@@ -48,7 +49,7 @@ namespace Telerik.Web.UI
         }
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
-        public List<GaugeRange> Ranges { get; private set; }
+        public List<GaugeRange> Ranges { get; }
     }
 
     public class GaugePointer

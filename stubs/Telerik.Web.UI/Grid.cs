@@ -18,7 +18,7 @@ namespace Telerik.Web.UI
             HeaderStyle = new TableItemStyle();
         }
 
-        public TableItemStyle HeaderStyle { get; private set; }
+        public TableItemStyle HeaderStyle { get; }
     }
 
     public class GridTableView
@@ -49,7 +49,7 @@ namespace Telerik.Web.UI
         }
 
         public object DataSource { get; set; }
-        public GridTableView MasterTableView { get; private set; }
+        public GridTableView MasterTableView { get; }
 
         public event EventHandler<GridNeedDataSourceEventArgs> NeedDataSource;
         public event EventHandler SelectedIndexChanged;

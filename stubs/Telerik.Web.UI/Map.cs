@@ -15,8 +15,8 @@ namespace Telerik.Web.UI
             MarkersCollection = new MapMarkerCollection();
         }
 
-        public List<MapLayer> LayersCollection { get; private set; }
-        public MapMarkerCollection MarkersCollection { get; private set; }
+        public List<MapLayer> LayersCollection { get; }
+        public MapMarkerCollection MarkersCollection { get; }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
@@ -50,8 +50,8 @@ namespace Telerik.Web.UI
             LocationSettings = new MarkerLocation();
         }
 
-        public MarkerTooltip TooltipSettings { get; private set; }
-        public MarkerLocation LocationSettings { get; private set; }
+        public MarkerTooltip TooltipSettings { get; }
+        public MarkerLocation LocationSettings { get; }
         public string Shape { get; set; }
         public string Title { get; set; }
     }

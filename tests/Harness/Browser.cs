@@ -108,6 +108,15 @@ namespace Tests
             return FormFields(Last.Body).TryGetValue(NameOf(id), out string v) ? v : null;
         }
 
+        // The rows of the tables in some HTML, each as the texts of its cells.
+        public static string[][] Rows(string html)
+        {
+            return Regex.Matches(html, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline).Cast<Match>()
+                .Select(row => Regex.Matches(row.Groups[1].Value, "<t[hd][^>]*>(.*?)</t[hd]>", RegexOptions.Singleline).Cast<Match>()
+                    .Select(cell => HttpUtility.HtmlDecode(Regex.Replace(cell.Groups[1].Value, "<[^>]*>", "")).Trim()).ToArray())
+                .ToArray();
+        }
+
         PageResponse Keep(PageResponse response)
         {
             foreach (string set in response.SetCookies)

@@ -73,18 +73,38 @@ namespace Tests
             return null;
         }
 
-        // Calls one of the page's methods; missing arguments (event handlers' sender and args) are null.
+        // Calls one of the page's methods, or "Control.Method" on one of its controls; missing arguments
+        // (event handlers' sender and args) are null.
         public string Call(string method, params object[] args)
         {
             HttpContext.Current = context;
-            MethodInfo m = Hierarchy().SelectMany(t => t.GetMethods(Members | BindingFlags.DeclaredOnly)).First(x => x.Name == method && x.GetParameters().Length >= args.Length);
+            string[] parts = method.Split('.');
+            object target = parts.Length == 2 ? FieldOf(parts[0]).GetValue(page) : page;
+            IEnumerable<Type> types = parts.Length == 2 ? new[] { target.GetType() } : Hierarchy();
+            MethodInfo m = types.SelectMany(t => t.GetMethods(Members | (parts.Length == 2 ? 0 : BindingFlags.DeclaredOnly)))
+                .First(x => x.Name == parts.Last() && x.GetParameters().Length >= args.Length);
             object[] all = args.Concat(Enumerable.Repeat<object>(null, m.GetParameters().Length - args.Length)).ToArray();
-            return Convert.ToString(m.Invoke(page, all));
+            return Convert.ToString(m.Invoke(target, all));
         }
 
         public void Set(string field, object value)
         {
             FieldOf(field).SetValue(page, value);
+        }
+
+        // Sets one of the page's fields to what one of its own methods returns, as its load does after its gate.
+        public void SetFromCall(string field, string method, params object[] args)
+        {
+            HttpContext.Current = context;
+            Set(field, Call(method, args));
+        }
+
+        // "Control.Property" = the page's field, as the page's load does (e.g. a chart's DataSource).
+        public void Assign(string target, string field)
+        {
+            string[] parts = target.Split('.');
+            object control = FieldOf(parts[0]).GetValue(page);
+            control.GetType().GetProperty(parts[1]).SetValue(control, FieldOf(field).GetValue(page));
         }
 
         // The HTML of one of the page's controls, found by its field.
