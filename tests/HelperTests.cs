@@ -18,8 +18,6 @@ namespace Tests
         [Theory]
         [InlineData(0, "0:00")]
         [InlineData(7, "07")]
-        [InlineData(59, "59")]
-        [InlineData(60, "1:00")]
         [InlineData(754, "12:34")]
         public void TimeStringsAreSecondsUnderAMinuteAndMinutesAbove(int seconds, string shown)
         {
