@@ -168,3 +168,12 @@ INSERT INTO JoinLauncherEvents VALUES
 (ago(310), 'Lync Web App', 3, 'Plug-in not installed'), (ago(1440), 'Skype for Business', 0, 'Joined'),
 (ago(2900), 'Lync Web App', 5, 'Meeting not found'), (ago(6000), 'Lync Web App', 0, 'Joined'),
 (ago(12000), 'Skype for Business', 3, 'Plug-in not installed');
+
+-- RP_UsageSummary, RP_FailureSummary, RP_P2PFailureSumary and their _Range pages: a failed peer-to-peer application
+-- sharing session, and a conference whose IM, audio/video and application sharing legs failed beside an audio leg.
+INSERT INTO SessionDetails VALUES
+(ago(150), 601, ago(150), NULL, 3, 6, 8, 2, 500, NULL),
+(ago(600), 602, ago(600), ago(555), 2, NULL, 16, 1, 200, 'sip:bob.chen@example.com;gruu;opaque=app:conf:focus:id:W2K7PD5Q'),
+(ago(600), 603, ago(600), NULL, 4, NULL, 1, 1, 487, 'sip:bob.chen@example.com;gruu;opaque=app:conf:focus:id:W2K7PD5Q'),
+(ago(600), 604, ago(600), NULL, 5, NULL, 48, 1, 480, 'sip:bob.chen@example.com;gruu;opaque=app:conf:focus:id:W2K7PD5Q'),
+(ago(600), 605, ago(600), NULL, 6, NULL, 8, 1, 500, 'sip:bob.chen@example.com;gruu;opaque=app:conf:focus:id:W2K7PD5Q');
