@@ -121,3 +121,13 @@ SELECT f.ConferenceDateTime, f.SessionSeq, f.FromURI, d.TokenId,
        CASE WHEN (f.Rating <= 3 AND (f.SessionSeq + d.TokenId) % 2 = 0) OR (f.Rating = 4 AND (f.SessionSeq + d.TokenId) % 4 = 0) THEN 1 ELSE 0 END
 FROM CallQualityFeedback f JOIN Seed s ON s.Seq = f.SessionSeq, CallQualityFeedbackTokenDef d
 WHERE (d.TokenId < 20 AND s.Audio = 1) OR (d.TokenId > 20 AND s.Video = 1);
+
+-- RP_RatingByVideo, RP_RatingByVideo_Range: an older video-only call (12 days ago, outside the default last 7 days)
+-- that Hugo Moreau rated "really bad", ticking frozen video and poor color.
+INSERT INTO [Session] VALUES (ago(17280), 14, ago(17280), ago(17262), 8, 4);
+INSERT INTO Dialog VALUES (ago(17280), 14, '5f3e9a0c71d2b846;from-tag=4c2e7a19;to-tag=b83d5e02');
+INSERT INTO MediaLine VALUES (ago(17280), 14, 1);
+INSERT INTO VideoStream VALUES (ago(17280), 14, 1, 1, 1), (ago(17280), 14, 1, 2, 0);
+INSERT INTO CallQualityFeedback VALUES (ago(17280), 14, 8, 1, 'The picture kept freezing.');
+INSERT INTO CallQualityFeedbackToken SELECT ago(17280), 14, 8, TokenId, CASE WHEN TokenId IN (21, 24) THEN 1 ELSE 0 END
+FROM CallQualityFeedbackTokenDef WHERE TokenId > 20;
