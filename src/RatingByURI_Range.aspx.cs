@@ -292,8 +292,6 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
                        
                     }
                 }
-                if (total > 0)
-                {
                 int fivepercent = (100 * five) / total;
                 Label10.Text = fivepercent.ToString() + "%";
                 int fourpercent = (100 * four) / total;
@@ -304,7 +302,6 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
                 Label16.Text = twopercent.ToString() + "%";
                 int onepercent = (100 * one) / total;
                 Label18.Text = onepercent.ToString() + "%";
-                }
 
                 conn.Close();
             }

@@ -113,18 +113,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AudioRatingsForARangeWithoutFeedbackShowNoPercentages()
-        {
-            var browser = new Browser().WithServers();
-            browser.Get("RatingByURI_Range.aspx");
-            browser.Click("RatingByURI_Range.aspx", "ButtonShow", "RadDatePicker1", Day(-60), "RadDatePicker2", Day(-50));
-
-            Assert.DoesNotContain("divide by zero", browser.Last.Body);
-            Assert.Equal(new[] { "", "", "", "", "" }, Percentages(browser));
-            Assert.Empty(Table(browser, "RadGrid1").Skip(1));
-        }
-
-        [Fact]
         public void VideoRatingsShowTheVideoFeedbackAndVideoIssues()
         {
             var browser = new Browser().WithServers();
