@@ -238,7 +238,7 @@ public partial class CF_HourlyStats : System.Web.UI.Page
                         }
                         try
                         {
-                            im = Convert.ToDouble(dr.GetInt32(3));
+                            im = Convert.ToDouble(dr.GetInt64(3));
                         }
                         catch
                         {
@@ -246,7 +246,7 @@ public partial class CF_HourlyStats : System.Web.UI.Page
                         }
                         try
                         {
-                            conf = Convert.ToDouble(dr.GetInt32(4));
+                            conf = Convert.ToDouble(dr.GetInt64(4));
                         }
                         catch
                         {
@@ -254,7 +254,7 @@ public partial class CF_HourlyStats : System.Web.UI.Page
                         }
                         try
                         {
-                            confusers = Convert.ToDouble(dr.GetInt32(5));
+                            confusers = Convert.ToDouble(dr.GetInt64(5));
                         }
                         catch
                         {
@@ -262,7 +262,7 @@ public partial class CF_HourlyStats : System.Web.UI.Page
                         }
                         try
                         {
-                            part = Convert.ToDouble(dr.GetInt32(6));
+                            part = Convert.ToDouble(dr.GetInt64(6));
                         }
                         catch
                         {

@@ -1,0 +1,89 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    // Registration, conference-activity and join-launcher reports.
+    public class ActivityTests
+    {
+        // The rows of the table or chart whose ID is given, on the last page.
+        static string[][] Rows(Browser browser, string id)
+        {
+            return Browser.Rows(Regex.Match(browser.Last.Body, "<(table|div) [^>]*id=\"[^\"]*_" + id + "\".*?</\\1>", RegexOptions.Singleline).Value);
+        }
+
+        // The sum of a chart's values.
+        static double Sum(string[][] chart)
+        {
+            return chart.Sum(point => double.Parse(point[1], CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void RegistrationsOfTheChosenPoolSinceThisHourYesterday()
+        {
+            var browser = new Browser().WithServers();
+            browser.Get("RP_RegistrationSummary.aspx");
+            Assert.Equal("fepool01.corp.example.com", browser.Value("RadComboBox1"));
+            Assert.Equal(new[] { 16.0, 16, 11, 5 }, new[] { 1, 2, 3, 4 }.Select(i => Sum(Rows(browser, "RadHtmlChart" + i))));
+
+            browser.Click("RP_RegistrationSummary.aspx", "RadComboBox1", "RadComboBox1", "fepool02.corp.example.com");
+            Assert.Equal(new[] { 16.0, 16, 10, 6 }, new[] { 1, 2, 3, 4 }.Select(i => Sum(Rows(browser, "RadHtmlChart" + i))));
+        }
+
+        [Fact]
+        public void RegistrationsOfAPoolBetweenTwoDates()
+        {
+            PageSession page = new Browser().WithServers().Open("RP_RegistrationSummary_Range.aspx");
+            page.SetFromCall("CDRString", "makeDBConnString", "BOCCDRSettings", "lcsCDR");
+            page.Call("getPools");
+            page.Call("adddata", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1));
+            page.Assign("RadHtmlChart3.DataSource", "_internal");
+            page.Call("RadHtmlChart3.DataBind");
+
+            string[][] chart = Browser.Rows(page.Render("RadHtmlChart3"));
+            Assert.Equal(48, chart.Length);
+            Assert.Equal(11, Sum(chart));
+        }
+
+        [Fact]
+        public void ConferenceActivityOfThePoolOverTheLastDay()
+        {
+            var browser = new Browser().WithServers();
+            browser.Get("CF_HourlyStats.aspx");
+            // One conference on pool 1 (4 legs, one of them IM, 35 minutes, 133 user minutes, 3 participants, 1 organizer).
+            Assert.Equal(new[] { 1.0, 1, 1, 35, 133, 3, 1 }, Enumerable.Range(1, 7).Select(i => Sum(Rows(browser, "RadHtmlChart" + i))));
+            Assert.Equal(24, Rows(browser, "RadHtmlChart1").Length);
+        }
+
+        [Fact]
+        public void ConferenceActivityOfAPoolBetweenTwoDates()
+        {
+            PageSession page = new Browser().WithServers().Open("CF_HourlyStats_Range.aspx");
+            page.SetFromCall("CDRString", "makeDBConnString", "BOCCDRSettings", "lcsCDR");
+            page.Call("RadDatePicker1.set_SelectedDate", DateTime.Today.AddDays(-2));
+            page.Call("RadDatePicker2.set_SelectedDate", DateTime.Today);
+            page.Call("getPools");
+            page.Call("loadgraphData");
+
+            // Pool 1's two conferences of the last three days: 4 IM legs in all.
+            string[][] conferences = Browser.Rows(page.Render("RadHtmlChart1")), im = Browser.Rows(page.Render("RadHtmlChart3"));
+            Assert.Equal(72, conferences.Length);
+            Assert.InRange(Sum(conferences), 2, 4);
+            Assert.Equal(4, Sum(im));
+        }
+
+        [Fact]
+        public void JoinLauncherSummariesOfTheLastMonth()
+        {
+            var browser = new Browser().WithServers();
+            browser.Get("RP_WebApp_JoinLauncher.aspx");
+            Assert.Equal(new[] { new[] { "Client", "Requests", "Joins" }, new[] { "Lync Web App", "5", "3" }, new[] { "Skype for Business", "3", "2" } },
+                Rows(browser, "RadGrid1"));
+            Assert.Equal(new[] { new[] { "DiagnosticId", "Description", "Count" }, new[] { "0", "Joined", "5" },
+                new[] { "3", "Plug-in not installed", "2" }, new[] { "5", "Meeting not found", "1" } }, Rows(browser, "RadGrid2"));
+        }
+    }
+}
