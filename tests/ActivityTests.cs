@@ -53,8 +53,8 @@ namespace Tests
         {
             var browser = new Browser().WithServers();
             browser.Get("CF_HourlyStats.aspx");
-            // One conference on pool 1 (4 legs, one of them IM, 35 minutes, 133 user minutes, 3 participants, 1 organizer).
-            Assert.Equal(new[] { 1.0, 1, 1, 35, 133, 3, 1 }, Enumerable.Range(1, 7).Select(i => Sum(Rows(browser, "RadHtmlChart" + i))));
+            // Two conferences on pool 1 (one IM leg each, 35 + 45 minutes, 133 + 45 user minutes, 3 + 4 participants, 2 organizers).
+            Assert.Equal(new[] { 2.0, 2, 2, 80, 178, 7, 2 }, Enumerable.Range(1, 7).Select(i => Sum(Rows(browser, "RadHtmlChart" + i))));
             Assert.Equal(24, Rows(browser, "RadHtmlChart1").Length);
         }
 
@@ -68,11 +68,11 @@ namespace Tests
             page.Call("getPools");
             page.Call("loadgraphData");
 
-            // Pool 1's two conferences of the last three days: 4 IM legs in all.
+            // Pool 1's three conferences of the last three days: 5 IM legs in all.
             string[][] conferences = Browser.Rows(page.Render("RadHtmlChart1")), im = Browser.Rows(page.Render("RadHtmlChart3"));
             Assert.Equal(72, conferences.Length);
-            Assert.InRange(Sum(conferences), 2, 4);
-            Assert.Equal(4, Sum(im));
+            Assert.InRange(Sum(conferences), 3, 5);
+            Assert.Equal(5, Sum(im));
         }
 
         [Fact]
