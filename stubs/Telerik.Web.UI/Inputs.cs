@@ -15,10 +15,12 @@ namespace Telerik.Web.UI
 
     public class RadListBox : ListBox { }
 
-    // A date input whose value (yyyy-MM-dd) is kept across postbacks.
+    // A date input whose value (yyyy-MM-dd) is kept across postbacks; with AutoPostBack a change posts the form back.
     public class RadDatePicker : WebControl, IPostBackDataHandler
     {
         public RadDatePicker() : base(HtmlTextWriterTag.Input) { }
+
+        public bool AutoPostBack { get; set; }
 
         public DateTime? SelectedDate
         {
@@ -45,6 +47,8 @@ namespace Telerik.Web.UI
             writer.AddAttribute(HtmlTextWriterAttribute.Type, "date");
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Value, SelectedDate.HasValue ? SelectedDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) : "");
+            if (AutoPostBack && Page != null)
+                writer.AddAttribute("onchange", Page.ClientScript.GetPostBackEventReference(this, ""));
             base.AddAttributesToRender(writer);
         }
     }

@@ -168,3 +168,14 @@ INSERT INTO JoinLauncherEvents VALUES
 (ago(310), 'Lync Web App', 3, 'Plug-in not installed'), (ago(1440), 'Skype for Business', 0, 'Joined'),
 (ago(2900), 'Lync Web App', 5, 'Meeting not found'), (ago(6000), 'Lync Web App', 0, 'Joined'),
 (ago(12000), 'Skype for Business', 3, 'Plug-in not installed');
+
+-- Top-20 queues and users (RP_QueueTop20(_Range), RP_UsersTop20(_Range)): users' calls to the
+-- Response Group workflows (rgsconfig Workflows' PrimaryUri without 'sip:'), one of them days old.
+INSERT INTO Users VALUES (41, 'helpdesk@example.com'), (42, 'sales@example.com');
+INSERT INTO SessionDetails VALUES
+(ago(30), 301, ago(30), ago(24), 1, 41, 16, 1, 200, NULL),
+(ago(150), 302, ago(150), ago(146), 2, 41, 16, 1, 200, NULL),
+(ago(600), 303, ago(600), ago(588), 8, 41, 48, 1, 200, NULL),
+(ago(6000), 304, ago(6000), ago(5997), 7, 41, 16, 1, 200, NULL),
+(ago(45), 305, ago(45), ago(36), 4, 42, 16, 2, 200, NULL),
+(ago(2000), 306, ago(2000), ago(1998), 6, 42, 16, 2, 200, NULL);
