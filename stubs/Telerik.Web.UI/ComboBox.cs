@@ -57,6 +57,9 @@ namespace Telerik.Web.UI
 
         public bool AutoPostBack { get; set; }
         public string Skin { get; set; }
+
+        // The height of the opened list, which a plain <select> does not have: not rendered.
+        public override Unit Height { get; set; }
         public AnimationSettings ExpandAnimation { get; }
         public AnimationSettings CollapseAnimation { get; }
 
