@@ -415,8 +415,8 @@ public partial class Wallboard1 : System.Web.UI.Page
 
                     if (r.Color == Color.Orange)
                     {
-                        r.To = Convert.ToDecimal(_aggreen + 1);
-                        r.From = Convert.ToDecimal( _agorange);
+                        r.From = Convert.ToDecimal(_aggreen + 1);
+                        r.To = Convert.ToDecimal( _agorange);
                     }
                     if (r.Color == Color.Red)
                     {

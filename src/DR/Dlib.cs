@@ -10,9 +10,14 @@ namespace DR
     // The site's own small helpers: web page fetching, text extraction and formatting.
     public static class Dlib
     {
-        // The body of the page at url.
+        // The body of the page at url. The geo service (GetGEOFromNum.aspx, whichever host the page names) is asked at
+        // the address of the GeoLookup appSetting instead; every other address is left as it is.
         public static string GetPageContent(string url)
         {
+            string geo = System.Web.Configuration.WebConfigurationManager.AppSettings["GeoLookup"];
+            Uri asked = new Uri(url);
+            if (!string.IsNullOrEmpty(geo) && asked.AbsolutePath.EndsWith("/GetGEOFromNum.aspx", StringComparison.OrdinalIgnoreCase))
+                url = new Uri(new Uri(geo), "GetGEOFromNum.aspx" + asked.Query).ToString();
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Timeout = 15000;
             using (WebResponse response = request.GetResponse())

@@ -1,11 +1,20 @@
 // Stand-in for the phone-number-to-location web service that the maps call:
 // GET /GetGEOFromNum.aspx?phone=<digits> answers "lat,lon,place" lines for the longest matching calling code.
+// Options: --port N (default 8091); --parent PID ends it when that process (a test run) ends.
+using System.Diagnostics;
 using System.Net;
 using System.Text;
 
 int port = 8091;
 for (int i = 0; i + 1 < args.Length; i++)
+{
     if (args[i] == "--port") port = int.Parse(args[i + 1]);
+    if (args[i] == "--parent")
+    {
+        Process parent = Process.GetProcessById(int.Parse(args[i + 1]));
+        new Thread(() => { parent.WaitForExit(); Environment.Exit(0); }) { IsBackground = true }.Start();
+    }
+}
 
 // Calling code (with area code where there is one) → latitude, longitude, place.
 var places = new Dictionary<string, string>

@@ -82,6 +82,14 @@ namespace Tests
             return host.Value.Open(page, CookieHeader);
         }
 
+        // Keeps the cookies that a page opened behind its gate wrote, as a browser keeps those of a response.
+        public Browser KeepCookies(PageSession page)
+        {
+            foreach (string pair in page.ResponseCookies())
+                cookies[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+            return this;
+        }
+
         // The full form name of a control of the last page, from its ID.
         public string NameOf(string id)
         {

@@ -107,6 +107,19 @@ namespace Tests
             control.GetType().GetProperty(parts[1]).SetValue(control, FieldOf(field).GetValue(page));
         }
 
+        // The cookies the page wrote to its response, each as "name=value".
+        public string[] ResponseCookies()
+        {
+            HttpCookieCollection written = context.Response.Cookies;
+            return written.AllKeys.Select(name => name + "=" + written[name].Value).ToArray();
+        }
+
+        // The texts of the items of one of the page's list controls (a list box renders only inside the page's form).
+        public string[] Items(string field)
+        {
+            return ((System.Web.UI.WebControls.ListControl)FieldOf(field).GetValue(page)).Items.Cast<System.Web.UI.WebControls.ListItem>().Select(i => i.Text).ToArray();
+        }
+
         // The HTML of one of the page's controls, found by its field.
         public string Render(string field)
         {
@@ -141,7 +154,7 @@ namespace Tests
 
     class Worker : SimpleWorkerRequest
     {
-        readonly string method, cookies;
+        readonly string method, cookies, page;
         readonly byte[] body;
         public int Status = 200;
         public string Location;
@@ -152,6 +165,7 @@ namespace Tests
         {
             this.method = method;
             this.cookies = cookies;
+            this.page = page;
             body = form == null ? null : Encoding.UTF8.GetBytes(form);
         }
 
@@ -159,6 +173,12 @@ namespace Tests
         public override byte[] GetPreloadedEntityBody() { return body; }
         public override bool IsEntireEntityBodyIsPreloaded() { return true; }
         public override string GetRemoteAddress() { return "127.0.0.1"; }
+
+        // A page in a folder (dravinia/X.aspx) is that page, not the folder with a path info after it.
+        public override string GetFilePath() { return "/" + page; }
+        public override string GetUriPath() { return "/" + page; }
+        public override string GetPathInfo() { return ""; }
+        public override string GetFilePathTranslated() { return Path.Combine(GetAppPathTranslated(), page.Replace('/', Path.DirectorySeparatorChar)); }
 
         public override string GetKnownRequestHeader(int index)
         {

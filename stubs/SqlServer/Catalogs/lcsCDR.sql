@@ -168,3 +168,15 @@ INSERT INTO JoinLauncherEvents VALUES
 (ago(310), 'Lync Web App', 3, 'Plug-in not installed'), (ago(1440), 'Skype for Business', 0, 'Joined'),
 (ago(2900), 'Lync Web App', 5, 'Meeting not found'), (ago(6000), 'Lync Web App', 0, 'Joined'),
 (ago(12000), 'Skype for Business', 3, 'Plug-in not installed');
+
+-- Response Group pages (Default2, Wallboard1, LD_ParkedCalls, RP_RGSUsage_Trend, dravinia/RP_RGSUsage_Trend_Range,
+-- RP_RGS_MissedCalls_Range): Help Desk calls of the last minutes, one answered and one that David missed and the caller
+-- abandoned, so today always has both; and one answered two days ago, ten minutes after this time of day, for the
+-- wallboard's same-hour chart.
+INSERT INTO VoipDetailsView VALUES
+(ago(2), 201, '82D4D79E-BD00-4D30-811F-8750033C6615', '+31205550147@example.com;user=phone', '+31205550147', 'helpdesk@example.com', NULL, 'RGS', 16, NULL, NULL, ago(0.5)),
+(ago(1.8), 202, '82D4D79E-BD00-4D30-811F-8750033C6615', 'helpdesk@example.com', NULL, 'emma.schulz@example.com', NULL, 'Lync', 16, NULL, ago(1.6), ago(0.5)),
+(ago(3), 203, 'C13E6173-304B-41C8-AD2C-3C3BF87034F8', '+61290001234@example.com;user=phone', '+61290001234', 'helpdesk@example.com', NULL, 'RGS', 16, NULL, NULL, ago(2.2)),
+(ago(2.8), 204, 'C13E6173-304B-41C8-AD2C-3C3BF87034F8', 'helpdesk@example.com', NULL, 'david.okafor@example.com', NULL, 'Lync', 16, NULL, NULL, ago(2.5)),
+(ago(2870), 205, 'ACB3494B-E10A-4309-ACE2-BF016181D66A', '+81355501234@example.com;user=phone', '+81355501234', 'helpdesk@example.com', NULL, 'RGS', 16, NULL, NULL, ago(2866)),
+(ago(2869.8), 206, 'ACB3494B-E10A-4309-ACE2-BF016181D66A', 'helpdesk@example.com', NULL, 'carla.jensen@example.com', NULL, 'Lync', 16, NULL, ago(2869.5), ago(2866));
