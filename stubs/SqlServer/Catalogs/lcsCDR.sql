@@ -188,3 +188,15 @@ INSERT INTO SessionDetails VALUES
 (ago(6000), 304, ago(6000), ago(5997), 7, 41, 16, 1, 200, NULL),
 (ago(45), 305, ago(45), ago(36), 4, 42, 16, 2, 200, NULL),
 (ago(2000), 306, ago(2000), ago(1998), 6, 42, 16, 2, 200, NULL);
+
+-- Response Group pages (Default2, Wallboard1, LD_ParkedCalls, RP_RGSUsage_Trend, dravinia/RP_RGSUsage_Trend_Range,
+-- RP_RGS_MissedCalls_Range): Help Desk calls of the last minutes, one answered and one that David missed and the caller
+-- abandoned, so today always has both; and one answered two days ago, ten minutes after this time of day, for the
+-- wallboard's same-hour chart.
+INSERT INTO VoipDetailsView VALUES
+(ago(2), 201, '82D4D79E-BD00-4D30-811F-8750033C6615', '+31205550147@example.com;user=phone', '+31205550147', 'helpdesk@example.com', NULL, 'RGS', 16, NULL, NULL, ago(0.5)),
+(ago(1.8), 202, '82D4D79E-BD00-4D30-811F-8750033C6615', 'helpdesk@example.com', NULL, 'emma.schulz@example.com', NULL, 'Lync', 16, NULL, ago(1.6), ago(0.5)),
+(ago(3), 203, 'C13E6173-304B-41C8-AD2C-3C3BF87034F8', '+61290001234@example.com;user=phone', '+61290001234', 'helpdesk@example.com', NULL, 'RGS', 16, NULL, NULL, ago(2.2)),
+(ago(2.8), 204, 'C13E6173-304B-41C8-AD2C-3C3BF87034F8', 'helpdesk@example.com', NULL, 'david.okafor@example.com', NULL, 'Lync', 16, NULL, NULL, ago(2.5)),
+(ago(2870), 205, 'ACB3494B-E10A-4309-ACE2-BF016181D66A', '+81355501234@example.com;user=phone', '+81355501234', 'helpdesk@example.com', NULL, 'RGS', 16, NULL, NULL, ago(2866)),
+(ago(2869.8), 206, 'ACB3494B-E10A-4309-ACE2-BF016181D66A', 'helpdesk@example.com', NULL, 'carla.jensen@example.com', NULL, 'Lync', 16, NULL, ago(2869.5), ago(2866));
