@@ -159,7 +159,6 @@ public partial class Default2 : System.Web.UI.Page, System.Web.SessionState.IReq
 
                 cmd.CommandText = "select QueueId, NumberOfCalls, MaxWaitingTime from QueueStatistics where QueueId=@queueId";
                 cmd.Parameters.AddWithValue("@queueId", ID.ToLower());
-                MessageBox(cmd.CommandText);
                 SqlDataReader myrdr = null;
                 myrdr = cmd.ExecuteReader();
 

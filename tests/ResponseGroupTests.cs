@@ -165,7 +165,7 @@ namespace Tests
         [Fact]
         public void UsageTrendRangeChartsTheChosenDaysHourByHour()
         {
-            PageSession page = new Browser().WithServers().Open("dravinia/RP_RGSUsage_Trend_Range.aspx");
+            PageSession page = new Browser().WithServers().Open("RP_RGSUsage_Trend_Range.aspx");
             page.SetFromCall("CDRString", "makeDBConnString", "BOCCDRSettings", "LcsCDR");
             page.Call("adddata", DateTime.Today.AddDays(-3), DateTime.Today.AddDays(1));
             string[] sources = { "_soc", "_foc", "_sac", "_fac", "_slc", "_flc", "_avgdur", "_stc", "_ftc" };
@@ -181,7 +181,7 @@ namespace Tests
         public void UsageTrendRangeWithoutLicenceSendsTheUserToTheSettingsPage()
         {
             var browser = new Browser();
-            Assert.Equal(302, browser.Get("dravinia/RP_RGSUsage_Trend_Range.aspx").Status);
+            Assert.Equal(302, browser.Get("RP_RGSUsage_Trend_Range.aspx").Status);
             Assert.Equal("/Settings.aspx", new Uri(new Uri("http://site/"), browser.Last.Location).AbsolutePath);
         }
 

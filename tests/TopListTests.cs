@@ -100,8 +100,9 @@ namespace Tests
             var browser = new Browser().WithServers();
             browser.Get("RP_UsersTop20.aspx");
             string[][] calls = Table(browser, "RadGrid1"), minutes = Table(browser, "RadGrid2");
-            Assert.Equal(new[] { "Alice Martin", "6" }, calls[1]);
-            Assert.Equal(new[] { "Alice Martin", "108" }, minutes[1]);
+            // Alice Martin and Bob Chen tie at 6 calls, in either order
+            Assert.Equal("Alice Martin,6 | Bob Chen,6", Cells(calls.Skip(1).Take(2).OrderBy(r => r[0]).ToArray()));
+            Assert.Equal(new[] { "Bob Chen", "125" }, minutes[1]);
             // the eight users who are chat principals; the workflows' addresses are not users
             Assert.Equal(9, calls.Length);
             Assert.Equal(Cells(calls.Skip(1).ToArray()), Cells(Table(browser, "RadHtmlChart1")));
@@ -113,7 +114,7 @@ namespace Tests
         {
             PageSession page = RangePage("RP_UsersTop20_Range.aspx", "getUsers", DateTime.Today.AddDays(-2), DateTime.Today.AddDays(1));
             string[][] calls = Browser.Rows(page.Render("RadGrid1"));
-            Assert.Equal("4", calls[1][1]);
+            Assert.Equal(new[] { "Bob Chen", "5" }, calls[1]);
             Assert.Contains(new[] { "Alice Martin", "4" }, calls);
             Assert.Contains(new[] { "Grace Liu", "1" }, calls);
             Assert.Equal(new[] { "Alice Martin", "108" }, Browser.Rows(page.Render("RadGrid2"))[1]);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Usage, failure and peer-to-peer failure summaries. Seed rows within the last day: 11 peer-to-peer sessions
+    // Usage, failure and peer-to-peer failure summaries. Seed rows within the last day: 15 peer-to-peer sessions
     // (5 failed) and the conferences at 55, 240 and 600 minutes ago; within 7 days also the sessions up to 9000 minutes ago.
     public class UsageTests
     {
@@ -52,7 +52,7 @@ namespace Tests
                 Assert.Equal(25, Chart(html, n).Length);
                 Assert.Contains(Chart(html, n), point => point[1] != "0");
             }
-            Assert.Equal(new double[] { 11, 3, 5, 3, 2, 39 }, Enumerable.Range(1, 6).Select(n => Sum(Chart(html, n))));
+            Assert.Equal(new double[] { 15, 3, 9, 3, 3, 70 }, Enumerable.Range(1, 6).Select(n => Sum(Chart(html, n))));
             Assert.Equal(188, Sum(Chart(html, 11)));
         }
 
@@ -68,8 +68,8 @@ namespace Tests
             Assert.Equal(9, sessions.Length);
             Assert.Equal(from.ToString(), sessions[0][0]);
             Assert.Equal(to.ToString(), sessions[8][0]);
-            Assert.Equal(15, Sum(sessions));
-            Assert.Equal(98, Sum(Browser.Rows(page.Render("RadHtmlChart6"))));
+            Assert.Equal(21, Sum(sessions));
+            Assert.Equal(134, Sum(Browser.Rows(page.Render("RadHtmlChart6"))));
             Assert.Equal(216, Sum(Browser.Rows(page.Render("RadHtmlChart11"))));
         }
 
@@ -113,13 +113,14 @@ namespace Tests
                 new[] { "3", "1", "IM", "Success", p1, "2" },
                 new[] { "3", "1", "IM", "Expected Failure", p1, "1" },
                 new[] { "1", "0", "Application Sharing", "Success", p1, "1" },
-                new[] { "3", "1", "Audio", "Success", p1, "2" },
-                new[] { "3", "1", "Audio", "Expected Failure", p1, "1" },
-                new[] { "1", "0", "Video", "Success", p1, "1" },
+                new[] { "6", "1", "Audio", "Success", p1, "5" },
+                new[] { "6", "1", "Audio", "Expected Failure", p1, "1" },
+                new[] { "2", "0", "Video", "Success", p1, "2" },
                 new[] { "2", "1", "Application Sharing", "Success", p2, "1" },
                 new[] { "2", "1", "Application Sharing", "Unexpected Failure", p2, "1" },
-                new[] { "2", "2", "Audio", "Expected Failure", p2, "1" },
-                new[] { "2", "2", "Audio", "Unexpected Failure", p2, "1" },
+                new[] { "3", "2", "Audio", "Success", p2, "1" },
+                new[] { "3", "2", "Audio", "Expected Failure", p2, "1" },
+                new[] { "3", "2", "Audio", "Unexpected Failure", p2, "1" },
                 new[] { "1", "0", "Video", "Success", p2, "1" },
             }, Browser.Rows(page.Render("RadGrid1")));
         }
@@ -135,7 +136,7 @@ namespace Tests
 
             string[][] grid = Browser.Rows(page.Render("RadGrid1"));
             Assert.Contains(new[] { "4", "2", "IM", "Expected Failure", "fepool01.corp.example.com", "2" }, grid);
-            Assert.Contains(new[] { "4", "2", "Audio", "Success", "fepool02.corp.example.com", "2" }, grid);
+            Assert.Contains(new[] { "6", "2", "Audio", "Success", "fepool02.corp.example.com", "4" }, grid);
             Assert.Equal(13, grid.Length);
         }
     }

@@ -31,11 +31,11 @@ namespace dravinia {
             try {
                 HttpCookie license = Request.Cookies["BOCLicenseSettings"];
                 if (license == null) {
-                    Response.Redirect("~/Settings.aspx");
+                    Response.Redirect("Settings.aspx");
                 } else if (!string.IsNullOrEmpty(DR.StringCipher.Decrypt(license["expires"], CipherKey))
                            && DateTime.Parse(DR.StringCipher.Decrypt(license["expires"], CipherKey)) < DateTime.Now
                            && DR.StringCipher.Decrypt(license["good"], CipherKey) == "False") {
-                    Response.Redirect("~/Expired.aspx");
+                    Response.Redirect("Expired.aspx");
                 }
             } catch {
             }

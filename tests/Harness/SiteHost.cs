@@ -154,7 +154,7 @@ namespace Tests
 
     class Worker : SimpleWorkerRequest
     {
-        readonly string method, cookies, page;
+        readonly string method, cookies;
         readonly byte[] body;
         public int Status = 200;
         public string Location;
@@ -165,7 +165,6 @@ namespace Tests
         {
             this.method = method;
             this.cookies = cookies;
-            this.page = page;
             body = form == null ? null : Encoding.UTF8.GetBytes(form);
         }
 
@@ -173,12 +172,6 @@ namespace Tests
         public override byte[] GetPreloadedEntityBody() { return body; }
         public override bool IsEntireEntityBodyIsPreloaded() { return true; }
         public override string GetRemoteAddress() { return "127.0.0.1"; }
-
-        // A page in a folder (dravinia/X.aspx) is that page, not the folder with a path info after it.
-        public override string GetFilePath() { return "/" + page; }
-        public override string GetUriPath() { return "/" + page; }
-        public override string GetPathInfo() { return ""; }
-        public override string GetFilePathTranslated() { return Path.Combine(GetAppPathTranslated(), page.Replace('/', Path.DirectorySeparatorChar)); }
 
         public override string GetKnownRequestHeader(int index)
         {
