@@ -9,28 +9,16 @@ namespace Tests
     // Registration, conference-activity and join-launcher reports.
     public class ActivityTests
     {
-        // The rows of the table or chart whose ID is given, on the last page.
-        static string[][] Rows(Browser browser, string id)
-        {
-            return Browser.Rows(Regex.Match(browser.Last.Body, "<(table|div) [^>]*id=\"[^\"]*_" + id + "\".*?</\\1>", RegexOptions.Singleline).Value);
-        }
-
-        // The sum of a chart's values.
-        static double Sum(string[][] chart)
-        {
-            return chart.Sum(point => double.Parse(point[1], CultureInfo.InvariantCulture));
-        }
-
         [Fact]
         public void RegistrationsOfTheChosenPoolSinceThisHourYesterday()
         {
             var browser = new Browser().WithServers();
             browser.Get("RP_RegistrationSummary.aspx");
             Assert.Equal("fepool01.corp.example.com", browser.Value("RadComboBox1"));
-            Assert.Equal(new[] { 16.0, 16, 11, 5 }, new[] { 1, 2, 3, 4 }.Select(i => Sum(Rows(browser, "RadHtmlChart" + i))));
+            Assert.Equal(new[] { 16.0, 16, 11, 5 }, new[] { 1, 2, 3, 4 }.Select(i => Browser.Sum(browser.Table("RadHtmlChart" + i))));
 
             browser.Click("RP_RegistrationSummary.aspx", "RadComboBox1", "RadComboBox1", "fepool02.corp.example.com");
-            Assert.Equal(new[] { 16.0, 16, 10, 6 }, new[] { 1, 2, 3, 4 }.Select(i => Sum(Rows(browser, "RadHtmlChart" + i))));
+            Assert.Equal(new[] { 16.0, 16, 10, 6 }, new[] { 1, 2, 3, 4 }.Select(i => Browser.Sum(browser.Table("RadHtmlChart" + i))));
         }
 
         [Fact]
@@ -45,7 +33,7 @@ namespace Tests
 
             string[][] chart = Browser.Rows(page.Render("RadHtmlChart3"));
             Assert.Equal(48, chart.Length);
-            Assert.Equal(11, Sum(chart));
+            Assert.Equal(11, Browser.Sum(chart));
         }
 
         [Fact]
@@ -54,8 +42,8 @@ namespace Tests
             var browser = new Browser().WithServers();
             browser.Get("CF_HourlyStats.aspx");
             // Two conferences on pool 1 (one IM leg each, 35 + 45 minutes, 133 + 45 user minutes, 3 + 4 participants, 2 organizers).
-            Assert.Equal(new[] { 2.0, 2, 2, 80, 178, 7, 2 }, Enumerable.Range(1, 7).Select(i => Sum(Rows(browser, "RadHtmlChart" + i))));
-            Assert.Equal(24, Rows(browser, "RadHtmlChart1").Length);
+            Assert.Equal(new[] { 2.0, 2, 2, 80, 178, 7, 2 }, Enumerable.Range(1, 7).Select(i => Browser.Sum(browser.Table("RadHtmlChart" + i))));
+            Assert.Equal(24, browser.Table("RadHtmlChart1").Length);
         }
 
         [Fact]
@@ -71,8 +59,8 @@ namespace Tests
             // Pool 1's three conferences of the last three days: 5 IM legs in all.
             string[][] conferences = Browser.Rows(page.Render("RadHtmlChart1")), im = Browser.Rows(page.Render("RadHtmlChart3"));
             Assert.Equal(72, conferences.Length);
-            Assert.InRange(Sum(conferences), 3, 5);
-            Assert.Equal(5, Sum(im));
+            Assert.InRange(Browser.Sum(conferences), 3, 5);
+            Assert.Equal(5, Browser.Sum(im));
         }
 
         [Fact]
@@ -81,9 +69,9 @@ namespace Tests
             var browser = new Browser().WithServers();
             browser.Get("RP_WebApp_JoinLauncher.aspx");
             Assert.Equal(new[] { new[] { "Client", "Requests", "Joins" }, new[] { "Lync Web App", "5", "3" }, new[] { "Skype for Business", "3", "2" } },
-                Rows(browser, "RadGrid1"));
+                browser.Table("RadGrid1"));
             Assert.Equal(new[] { new[] { "DiagnosticId", "Description", "Count" }, new[] { "0", "Joined", "5" },
-                new[] { "3", "Plug-in not installed", "2" }, new[] { "5", "Meeting not found", "1" } }, Rows(browser, "RadGrid2"));
+                new[] { "3", "Plug-in not installed", "2" }, new[] { "5", "Meeting not found", "1" } }, browser.Table("RadGrid2"));
         }
     }
 }

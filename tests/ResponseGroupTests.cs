@@ -19,7 +19,7 @@ namespace Tests
 
         static double Sum(string chartHtml)
         {
-            return Browser.Rows(chartHtml).Sum(row => double.Parse(row[1], CultureInfo.InvariantCulture));
+            return Browser.Sum(Browser.Rows(chartHtml));
         }
 
         // Each series of a chart by its caption, as label/value rows.

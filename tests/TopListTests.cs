@@ -8,12 +8,6 @@ namespace Tests
 {
     public class TopListTests
     {
-        // The rows of one grid or chart of the last page.
-        static string[][] Table(Browser browser, string id)
-        {
-            return Browser.Rows(Regex.Match(browser.Last.Body, "<(table|div) id=\"[^\"]*_" + id + "\".*?</\\1>", RegexOptions.Singleline).Value);
-        }
-
         static string Cells(string[][] rows)
         {
             return string.Join(" | ", rows.Select(r => string.Join(",", r)));
@@ -79,10 +73,10 @@ namespace Tests
         {
             var browser = new Browser().WithServers();
             browser.Get("RP_QueueTop20.aspx");
-            Assert.Equal("Name,Val | Help Desk,4 | Sales Line,2", Cells(Table(browser, "RadGrid1")));
-            Assert.Equal("Help Desk,4 | Sales Line,2", Cells(Table(browser, "RadHtmlChart1")));
-            Assert.Equal("Name,Val | Help Desk,25 | Sales Line,11", Cells(Table(browser, "RadGrid2")));
-            Assert.Equal("Help Desk,25 | Sales Line,11", Cells(Table(browser, "RadHtmlChart2")));
+            Assert.Equal("Name,Val | Help Desk,4 | Sales Line,2", Cells(browser.Table("RadGrid1")));
+            Assert.Equal("Help Desk,4 | Sales Line,2", Cells(browser.Table("RadHtmlChart1")));
+            Assert.Equal("Name,Val | Help Desk,25 | Sales Line,11", Cells(browser.Table("RadGrid2")));
+            Assert.Equal("Help Desk,25 | Sales Line,11", Cells(browser.Table("RadHtmlChart2")));
         }
 
         [Fact]
@@ -99,14 +93,14 @@ namespace Tests
         {
             var browser = new Browser().WithServers();
             browser.Get("RP_UsersTop20.aspx");
-            string[][] calls = Table(browser, "RadGrid1"), minutes = Table(browser, "RadGrid2");
+            string[][] calls = browser.Table("RadGrid1"), minutes = browser.Table("RadGrid2");
             // Alice Martin and Bob Chen tie at 6 calls, in either order
             Assert.Equal("Alice Martin,6 | Bob Chen,6", Cells(calls.Skip(1).Take(2).OrderBy(r => r[0]).ToArray()));
             Assert.Equal(new[] { "Bob Chen", "125" }, minutes[1]);
             // the eight users who are chat principals; the workflows' addresses are not users
             Assert.Equal(9, calls.Length);
-            Assert.Equal(Cells(calls.Skip(1).ToArray()), Cells(Table(browser, "RadHtmlChart1")));
-            Assert.Equal(Cells(minutes.Skip(1).ToArray()), Cells(Table(browser, "RadHtmlChart2")));
+            Assert.Equal(Cells(calls.Skip(1).ToArray()), Cells(browser.Table("RadHtmlChart1")));
+            Assert.Equal(Cells(minutes.Skip(1).ToArray()), Cells(browser.Table("RadHtmlChart2")));
         }
 
         [Fact]
@@ -144,7 +138,7 @@ namespace Tests
             var browser = new Browser().WithServers();
             browser.Get("RP_IMList_Range.aspx");
             browser.Click("RP_IMList_Range.aspx", "RadDatePicker1", "RadDatePicker1", DateTime.Today.AddDays(-3).ToString("yyyy-MM-dd"));
-            string[][] grid = Table(browser, "RadGrid1");
+            string[][] grid = browser.Table("RadGrid1");
             Assert.Equal(new[] { "MessageTime", "FromId", "FromName", "ToId", "ToName", "MessageBody" }, grid[0]);
             Assert.Equal(new[] { "bob.chen@example.com", "Bob Chen", "alice.martin@example.com", "Alice Martin", "Yes, I'll dial in from the train." }, grid[1].Skip(1));
             Assert.Contains(grid, r => r[5] == "Can you send me the Lyon quote?");

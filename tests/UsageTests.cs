@@ -19,11 +19,6 @@ namespace Tests
             return Browser.Rows(Regex.Match(html, "id=\"[^\"]*_RadHtmlChart" + n + "\"[^>]*>(.*?)</div>", RegexOptions.Singleline).Groups[1].Value);
         }
 
-        static double Sum(string[][] chart)
-        {
-            return chart.Sum(point => double.Parse(point[1], CultureInfo.InvariantCulture));
-        }
-
         // The range pages' load after the gate: the step chosen in RadComboBox1, one adddata per step, the charts bound.
         static PageSession Range(string page, int step, DateTime from, DateTime to, Func<DateTime, DateTime> next, int[] charts, string[] lists)
         {
@@ -52,8 +47,8 @@ namespace Tests
                 Assert.Equal(25, Chart(html, n).Length);
                 Assert.Contains(Chart(html, n), point => point[1] != "0");
             }
-            Assert.Equal(new double[] { 15, 3, 9, 3, 3, 70 }, Enumerable.Range(1, 6).Select(n => Sum(Chart(html, n))));
-            Assert.Equal(188, Sum(Chart(html, 11)));
+            Assert.Equal(new double[] { 15, 3, 9, 3, 3, 70 }, Enumerable.Range(1, 6).Select(n => Browser.Sum(Chart(html, n))));
+            Assert.Equal(188, Browser.Sum(Chart(html, 11)));
         }
 
         [Fact]
@@ -68,9 +63,9 @@ namespace Tests
             Assert.Equal(9, sessions.Length);
             Assert.Equal(from.ToString(), sessions[0][0]);
             Assert.Equal(to.ToString(), sessions[8][0]);
-            Assert.Equal(21, Sum(sessions));
-            Assert.Equal(134, Sum(Browser.Rows(page.Render("RadHtmlChart6"))));
-            Assert.Equal(216, Sum(Browser.Rows(page.Render("RadHtmlChart11"))));
+            Assert.Equal(21, Browser.Sum(sessions));
+            Assert.Equal(134, Browser.Sum(Browser.Rows(page.Render("RadHtmlChart6"))));
+            Assert.Equal(216, Browser.Sum(Browser.Rows(page.Render("RadHtmlChart11"))));
         }
 
         [Fact]
@@ -84,7 +79,7 @@ namespace Tests
                 Assert.Equal(25, Chart(html, n).Length);
                 Assert.Contains(Chart(html, n), point => point[1] != "0");
             }
-            Assert.Equal(new double[] { 5, 1, 3, 1, 1, 1 }, new[] { 1, 2, 3, 4, 9, 10 }.Select(n => Sum(Chart(html, n))));
+            Assert.Equal(new double[] { 5, 1, 3, 1, 1, 1 }, new[] { 1, 2, 3, 4, 9, 10 }.Select(n => Browser.Sum(Chart(html, n))));
         }
 
         [Fact]
@@ -95,8 +90,8 @@ namespace Tests
 
             string[][] failed = Browser.Rows(page.Render("RadHtmlChart1"));
             Assert.Equal(new[] { from.ToString(), from.AddDays(7).ToString(), to.ToString() }, failed.Select(point => point[0]));
-            Assert.Equal(6, Sum(failed));
-            Assert.Equal(new double[] { 3, 2, 2, 1 }, new[] { 7, 8, 9, 10 }.Select(n => Sum(Browser.Rows(page.Render("RadHtmlChart" + n)))));
+            Assert.Equal(6, Browser.Sum(failed));
+            Assert.Equal(new double[] { 3, 2, 2, 1 }, new[] { 7, 8, 9, 10 }.Select(n => Browser.Sum(Browser.Rows(page.Render("RadHtmlChart" + n)))));
         }
 
         [Fact]

@@ -116,6 +116,18 @@ namespace Tests
             return FormFields(Last.Body).TryGetValue(NameOf(id), out string v) ? v : null;
         }
 
+        // The rows of the grid or chart with the given ID on the last page.
+        public string[][] Table(string id)
+        {
+            return Rows(Regex.Match(Last.Body, "<(table|div) [^>]*id=\"[^\"]*_" + id + "\".*?</\\1>", RegexOptions.Singleline).Value);
+        }
+
+        // The sum of a chart's values.
+        public static double Sum(string[][] chart)
+        {
+            return chart.Sum(point => double.Parse(point[1], CultureInfo.InvariantCulture));
+        }
+
         // The rows of the tables in some HTML, each as the texts of its cells.
         public static string[][] Rows(string html)
         {
