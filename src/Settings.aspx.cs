@@ -318,6 +318,8 @@ public class Settings : System.Web.UI.Page
     private void updateLicense()
     {
         string imIt = "New DRAVINIA License Update:\r\n";
+        companyLabel.Text = "None Found";
+        expireLabel.Text = DateTime.Now.AddDays(-1).ToString();
         try
         {
             string html = DR.Dlib.ParsePage(DR.Dlib.GetPageContent("http://licensing.example/portal/MyCompanyFromProduct.aspx?id=" + RadPK.Text));

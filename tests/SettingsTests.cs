@@ -22,13 +22,15 @@ namespace Tests
             Assert.Equal("on", browser.Value("CheckBox1"));
         }
 
-        [Fact]
-        public void LicenceUpdateWithTheServerRefusingSendsGatedPagesToExpired()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void LicenceUpdateWithTheServerRefusingSendsGatedPagesToExpired(bool keySavedFirst)
         {
             var browser = new Browser();
             browser.Get("Settings.aspx");
-            browser.Click("Settings.aspx", "RadSave", "RadPK", "PK-1234-5678");
-            browser.Click("Settings.aspx", "Button1");
+            if (keySavedFirst) browser.Click("Settings.aspx", "RadSave", "RadPK", "PK-1234-5678");
+            browser.Click("Settings.aspx", "Button1", "RadPK", "PK-1234-5678");
 
             Assert.Equal("PK-1234-5678", browser.Value("RadPK"));
             Assert.Equal("None Found", browser.Text("companyLabel"));
