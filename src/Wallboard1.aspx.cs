@@ -258,6 +258,17 @@ public partial class Wallboard1 : System.Web.UI.Page
             }
         }
         catch { }
+        try
+        {
+            RadHtmlChart1.DataSource = _weekCallGraph;
+            RadHtmlChart2.DataSource = _hourlyCallGraph;
+            RadHtmlChart3.DataSource = _answeredCallGraph ;
+
+
+            inLV.DataSource = InQ;
+            outLV.DataSource = OutQ;
+        }
+        catch { }
          
         try { 
         if (!Page.IsPostBack)
@@ -356,17 +367,6 @@ public partial class Wallboard1 : System.Web.UI.Page
                 callsTimer_Tick(null, null);
                 cdrTimer_Tick(null, null);
             }
-        }
-        catch { }
-        try
-        {
-            RadHtmlChart1.DataSource = _weekCallGraph;
-            RadHtmlChart2.DataSource = _hourlyCallGraph;
-            RadHtmlChart3.DataSource = _answeredCallGraph ;
-
-
-            inLV.DataSource = InQ;
-            outLV.DataSource = OutQ;
         }
         catch { }
         try { 
