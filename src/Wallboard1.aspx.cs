@@ -200,7 +200,7 @@ public partial class Wallboard1 : System.Web.UI.Page
     private string QUri = "";
     private string calls = "0";
     private string mtime = "0";
-    private int lasthour = 0;
+    private int lasthour = -1;
     private string myInterval = "Normal";
 
     private List<string> InQ = new List<string>();
