@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Text;
+using System.Threading;
 using System.Web;
 using System.Web.Compilation;
 using System.Web.Hosting;
@@ -24,7 +26,7 @@ namespace Tests
         {
             var output = new StringWriter();
             var worker = new Worker(method, page, query, cookies, form, output);
-            HttpRuntime.ProcessRequest(worker);
+            OnOwnThread(() => HttpRuntime.ProcessRequest(worker));
             worker.Done.WaitOne(TimeSpan.FromSeconds(120));
             return new PageResponse { Status = worker.Status, Location = worker.Location, SetCookies = worker.SetCookies.ToArray(), Body = output.ToString() };
         }
@@ -34,15 +36,36 @@ namespace Tests
         {
             var worker = new Worker("GET", page, "", cookies, null, new StringWriter());
             var context = new HttpContext(worker);
-            HttpContext.Current = context;
-            var instance = (Page)BuildManager.CreateInstanceFromVirtualPath("~/" + page, typeof(Page));
-            SetField(typeof(Page), instance, "_context", context);
-            SetField(typeof(Page), instance, "_request", context.Request);
-            SetField(typeof(Page), instance, "_response", context.Response);
-            Invoke(typeof(Page), instance, "FrameworkInitialize");
-            Invoke(typeof(Page), instance, "ApplyMasterPage");
-            typeof(Control).GetMethod("InitRecursive", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(instance, new object[] { null });
+            Page instance = null;
+            OnOwnThread(() =>
+            {
+                HttpContext.Current = context;
+                instance = (Page)BuildManager.CreateInstanceFromVirtualPath("~/" + page, typeof(Page));
+                SetField(typeof(Page), instance, "_context", context);
+                SetField(typeof(Page), instance, "_request", context.Request);
+                SetField(typeof(Page), instance, "_response", context.Response);
+                Invoke(typeof(Page), instance, "FrameworkInitialize");
+                Invoke(typeof(Page), instance, "ApplyMasterPage");
+                typeof(Control).GetMethod("InitRecursive", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(instance, new object[] { null });
+            });
             return new PageSession(instance, context);
+        }
+
+        // Runs what the site runs on a thread of its own and waits for it. ASP.NET aborts the thread a request runs on
+        // (Response.End, the request's time-out timer), and such an abort has been seen to land on the caller's thread
+        // in a later test; here it can only end this thread, never the test runner's.
+        internal static void OnOwnThread(Action work)
+        {
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try { work(); }
+                catch (ThreadAbortException) { Thread.ResetAbort(); }
+                catch (Exception e) { error = e; }
+            });
+            thread.Start();
+            thread.Join();
+            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
         static void SetField(Type type, object target, string name, object value)
@@ -77,14 +100,19 @@ namespace Tests
         // (event handlers' sender and args) are null.
         public string Call(string method, params object[] args)
         {
-            HttpContext.Current = context;
             string[] parts = method.Split('.');
             object target = parts.Length == 2 ? FieldOf(parts[0]).GetValue(page) : page;
             IEnumerable<Type> types = parts.Length == 2 ? new[] { target.GetType() } : Hierarchy();
             MethodInfo m = types.SelectMany(t => t.GetMethods(Members | (parts.Length == 2 ? 0 : BindingFlags.DeclaredOnly)))
                 .First(x => x.Name == parts.Last() && x.GetParameters().Length >= args.Length);
             object[] all = args.Concat(Enumerable.Repeat<object>(null, m.GetParameters().Length - args.Length)).ToArray();
-            return Convert.ToString(m.Invoke(target, all));
+            object result = null;
+            SiteHost.OnOwnThread(() =>
+            {
+                HttpContext.Current = context;
+                result = m.Invoke(target, all);
+            });
+            return Convert.ToString(result);
         }
 
         public void Set(string field, object value)
@@ -95,7 +123,6 @@ namespace Tests
         // Sets one of the page's fields to what one of its own methods returns, as its load does after its gate.
         public void SetFromCall(string field, string method, params object[] args)
         {
-            HttpContext.Current = context;
             Set(field, Call(method, args));
         }
 
@@ -123,10 +150,13 @@ namespace Tests
         // The HTML of one of the page's controls, found by its field.
         public string Render(string field)
         {
-            HttpContext.Current = context;
             var control = (Control)FieldOf(field).GetValue(page);
             var text = new StringWriter();
-            control.RenderControl(new HtmlTextWriter(text));
+            SiteHost.OnOwnThread(() =>
+            {
+                HttpContext.Current = context;
+                control.RenderControl(new HtmlTextWriter(text));
+            });
             return text.ToString();
         }
 
