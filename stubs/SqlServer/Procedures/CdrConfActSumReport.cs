@@ -1,5 +1,5 @@
 // Stand-in for SQL Server: procedure lcsCDR.dbo.CdrConfActSumReport — conference activity on one pool, one row per
-// interval of @Interval minutes from @StartTime to @EndTime, computed from the conference legs in SessionDetails.
+// whole interval of @Interval minutes from @StartTime to @EndTime, computed from the conference legs in SessionDetails.
 namespace SqlServerStandIn;
 
 public sealed class CdrConfActSumReport : StoredProcedure
@@ -28,7 +28,7 @@ public sealed class CdrConfActSumReport : StoredProcedure
                 .Select(r => (Time: T(r[0]).Value, Invite: T(r[1]).Value, End: T(r[2]), User: (long)r[3], Media: (long)r[4], Uri: ((string)r[5]).ToLowerInvariant()))
                 .ToList();
             var step = TimeSpan.FromMinutes(Math.Max(1, (int)args[3]));
-            for (DateTime t = start; t < end; t += step)
+            for (DateTime t = start; t + step <= end; t += step)
             {
                 var inBucket = legs.Where(l => l.Time >= t && l.Time < t + step).ToList();
                 var confs = inBucket.GroupBy(l => l.Uri).ToList();
