@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 
 namespace Tests
 {
@@ -18,6 +19,11 @@ namespace Tests
 
         static int Start()
         {
+            // The seed's calls of today lie minutes before it is loaded, and the tests read them within a minute or two:
+            // loaded in the last minutes of a day or the first of the next, they fall on another day than the tests'.
+            TimeSpan time = DateTime.Now.TimeOfDay;
+            if (time < TimeSpan.FromMinutes(4) || time > TimeSpan.FromMinutes(1435))
+                Thread.Sleep(TimeSpan.FromMinutes(time.TotalMinutes < 4 ? 4 : 1444) - time);
             string root = Directory.GetParent(Browser.SiteRoot).FullName;
             string data = Path.Combine(Path.GetTempPath(), "sqlstandin-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet", string.Format("\"{0}\" --port 0 --user {1} --password {2} --data \"{3}\" --parent {4}",
