@@ -191,8 +191,8 @@ INSERT INTO SessionDetails VALUES
 
 -- Response Group pages (Default2, Wallboard1, LD_ParkedCalls, RP_RGSUsage_Trend, dravinia/RP_RGSUsage_Trend_Range,
 -- RP_RGS_MissedCalls_Range): Help Desk calls of the last minutes, one answered and one that David missed and the caller
--- abandoned, so today has both once its first minutes are past; and one answered two days ago, ten minutes after this time of day, for the
--- wallboard's same-hour chart.
+-- abandoned, so today has both once its first minutes are past; and one answered two days ago, ten minutes after this
+-- time of day, for the wallboard's same-hour chart.
 INSERT INTO VoipDetailsView VALUES
 (ago(2), 201, '82D4D79E-BD00-4D30-811F-8750033C6615', '+31205550147@example.com;user=phone', '+31205550147', 'helpdesk@example.com', NULL, 'RGS', 16, NULL, NULL, ago(0.5)),
 (ago(1.8), 202, '82D4D79E-BD00-4D30-811F-8750033C6615', 'helpdesk@example.com', NULL, 'emma.schulz@example.com', NULL, 'Lync', 16, NULL, ago(1.6), ago(0.5)),
