@@ -66,7 +66,13 @@ public partial class LD_ParkedCalls : System.Web.UI.Page
         String connectString = "";
         try
         {
-            connectString = "DATABASE=" + dbname + ";SERVER=" + getCookieValue(cookieName, "server") + ";Timeout=7;user id=" + getCookieValue(cookieName, "user") + ";password=" + getCookieValue(cookieName, "password");
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+            builder.InitialCatalog = dbname;
+            builder.DataSource = getCookieValue(cookieName, "server");
+            builder.ConnectTimeout = 7;
+            builder.UserID = getCookieValue(cookieName, "user");
+            builder.Password = getCookieValue(cookieName, "password");
+            connectString = builder.ConnectionString;
         }
         catch
         { }

@@ -240,7 +240,13 @@ public class RP_P2PFailureSumary : System.Web.UI.Page
         string cs = "";
         try
         {
-            cs = "DATABASE=" + dbname + ";SERVER=" + getCookieValue(cookieName, "server") + ";Timeout=7;user id=" + getCookieValue(cookieName, "user") + ";password=" + getCookieValue(cookieName, "password");
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+            builder.InitialCatalog = dbname;
+            builder.DataSource = getCookieValue(cookieName, "server");
+            builder.ConnectTimeout = 7;
+            builder.UserID = getCookieValue(cookieName, "user");
+            builder.Password = getCookieValue(cookieName, "password");
+            cs = builder.ConnectionString;
         }
         catch
         { }

@@ -142,10 +142,13 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
         string conn = "";
         try
         {
-            conn = "DATABASE=" + dbname +
-                    ";SERVER=" + getCookieValue(cookieName, "server") +
-                    ";Timeout=7;user id=" + getCookieValue(cookieName, "user") +
-                    ";password=" + getCookieValue(cookieName, "password");
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+            builder.InitialCatalog = dbname;
+            builder.DataSource = getCookieValue(cookieName, "server");
+            builder.ConnectTimeout = 7;
+            builder.UserID = getCookieValue(cookieName, "user");
+            builder.Password = getCookieValue(cookieName, "password");
+            conn = builder.ConnectionString;
         }
         catch
         {

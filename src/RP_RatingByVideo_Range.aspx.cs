@@ -193,8 +193,13 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         string conString = "";
         try
         {
-            conString = "DATABASE=" + dbname + ";SERVER=" + getCookieValue(cookieName, "server") + ";Timeout=7" + ";" + "user id=" + getCookieValue(cookieName, "user")
-                            + ";" + "password=" + getCookieValue(cookieName, "password");
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+            builder.InitialCatalog = dbname;
+            builder.DataSource = getCookieValue(cookieName, "server");
+            builder.ConnectTimeout = 7;
+            builder.UserID = getCookieValue(cookieName, "user");
+            builder.Password = getCookieValue(cookieName, "password");
+            conString = builder.ConnectionString;
         }
         catch
         { }

@@ -437,7 +437,13 @@ public class RP_UsageSummary_Range : System.Web.UI.Page
         string retstr = "";
         try
         {
-            retstr = "DATABASE=" + dbname + ";SERVER=" + getCookieValue(cookieName, "server") + ";Timeout=7;user id=" + getCookieValue(cookieName, "user") + ";password=" + getCookieValue(cookieName, "password");
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+            builder.InitialCatalog = dbname;
+            builder.DataSource = getCookieValue(cookieName, "server");
+            builder.ConnectTimeout = 7;
+            builder.UserID = getCookieValue(cookieName, "user");
+            builder.Password = getCookieValue(cookieName, "password");
+            retstr = builder.ConnectionString;
         }
         catch
         {

@@ -6,9 +6,16 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
+using Xunit;
 
 namespace Tests
 {
+    // Tests that move the site to another time zone run alone, after the others.
+    [CollectionDefinition("Server time zone", DisableParallelization = true)]
+    public class ServerTimeZone
+    {
+    }
+
     // A browser on the site: keeps its cookies, posts forms back as a browser does, and reads what the pages show.
     public class Browser
     {
@@ -75,6 +82,12 @@ namespace Tests
                 Click("Settings.aspx", part == "RTC" ? "RadButtonRTC" : "Rad" + part + "Test",
                     "Rad" + part + "Instance", SqlStandIn.Server, "Rad" + part + "User", SqlStandIn.User, "Rad" + part + "Password", SqlStandIn.Password);
             return this;
+        }
+
+        // The site runs as on a server in this time zone (null: the machine's own); only tests of the "Server time zone" collection use it.
+        public static void UseTimeZone(string name)
+        {
+            host.Value.UseTimeZone(name);
         }
 
         public PageSession Open(string page)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -51,6 +52,18 @@ namespace Tests
             return new PageSession(instance, context);
         }
 
+        // Runs the site as on a server in the given time zone (a tz database name), or in the machine's own with null.
+        public void UseTimeZone(string name)
+        {
+            Environment.SetEnvironmentVariable("TZ", name ?? machineZone);
+            TimeZoneInfo.ClearCachedData();
+            TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
+            Environment.SetEnvironmentVariable("TZ", machineZone);
+            typeof(TimeZone).GetField("currentTimeZone", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        static readonly string machineZone = Environment.GetEnvironmentVariable("TZ");
+
         // Runs what the site runs on a thread of its own and waits for it. ASP.NET aborts the thread a request runs on
         // (Response.End, the request's time-out timer), and such an abort has been seen to land on the caller's thread
         // in a later test; here it can only end this thread, never the test runner's.
@@ -83,6 +96,7 @@ namespace Tests
     {
         readonly Page page;
         readonly HttpContext context;
+        CultureInfo culture;
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.FlattenHierarchy;
 
         internal PageSession(Page page, HttpContext context)
@@ -110,9 +124,16 @@ namespace Tests
             SiteHost.OnOwnThread(() =>
             {
                 HttpContext.Current = context;
+                if (culture != null) Thread.CurrentThread.CurrentCulture = culture;
                 result = m.Invoke(target, all);
             });
             return Convert.ToString(result);
+        }
+
+        // The page's own calls run in this culture, as on a server set up for it (its requests take the site's own).
+        public void UseCulture(string name)
+        {
+            culture = new CultureInfo(name);
         }
 
         public void Set(string field, object value)

@@ -9,7 +9,7 @@ namespace Tests
     public static class SqlStandIn
     {
         public const string User = "reports";
-        public const string Password = "Rep0rts!";
+        public const string Password = "Rep;0rts!";
         static readonly Lazy<int> port = new Lazy<int>(Start);
 
         public static string Server
