@@ -121,7 +121,7 @@ public partial class RP_CallQuality : System.Web.UI.Page
 
             conn.Close();
         }
-        catch { }
+        catch (Exception x) { MessageBox(x.Message); }
         finally {
             if (conn != null) { conn.Dispose(); }
         }
@@ -164,24 +164,26 @@ public partial class RP_CallQuality : System.Web.UI.Page
                     } catch { }
                 }
 
-                try {
-                    int y = (int)(100 * good / (good + bad));
-                    int n = 100 - y;
+                if (good + bad > 0) {
+                    try {
+                        int y = (int)(100 * good / (good + bad));
+                        int n = 100 - y;
 
-                    Label10.Text = y.ToString() + "%";
-                    Label12.Text = n.ToString() + "%";
+                        Label10.Text = y.ToString() + "%";
+                        Label12.Text = n.ToString() + "%";
 
-                    List<GraphClass> _doGraph = new List<GraphClass>();
-                    _doGraph.Add(new GraphClass("Good", good, false));
-                    _doGraph.Add(new GraphClass("Bad", bad, true));
-                    RadHtmlChart2.DataSource = _doGraph;
-                    RadHtmlChart2.DataBind();
-                } catch { }
+                        List<GraphClass> _doGraph = new List<GraphClass>();
+                        _doGraph.Add(new GraphClass("Good", good, false));
+                        _doGraph.Add(new GraphClass("Bad", bad, true));
+                        RadHtmlChart2.DataSource = _doGraph;
+                        RadHtmlChart2.DataBind();
+                    } catch { }
+                }
             }
 
             conn.Close();
         } catch (Exception x) {
-            Console.WriteLine(x.Message);
+            MessageBox(x.Message);
         } finally {
             if (conn != null) { conn.Dispose(); }
         }
@@ -190,7 +192,7 @@ public partial class RP_CallQuality : System.Web.UI.Page
     private void MessageBox(string msg) {
         try {
             Label lbl = new Label();
-            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
             Page.Controls.Add(lbl);
         } catch { }
     }

@@ -202,7 +202,7 @@ public partial class RP_CallQuality_Range : System.Web.UI.Page
                     conn2.Close();
                 }
             }
-            catch { }
+            catch (Exception ex) { MessageBox(ex.Message); }
         }
 
     }
@@ -285,24 +285,27 @@ public partial class RP_CallQuality_Range : System.Web.UI.Page
                         }
                         catch { }
                     }
-                    try
+                    if (good + bad > 0)
                     {
-                        int highpcg = (int)(100 * good / (good + bad));
-                        int lowpcg = 100 - highpcg;
+                        try
+                        {
+                            int highpcg = (int)(100 * good / (good + bad));
+                            int lowpcg = 100 - highpcg;
 
-                        Label10.Text = (highpcg).ToString() + "%";
-                        Label12.Text = (lowpcg).ToString() + "%";
-                        List<GraphClass> _chatsGraph2 = new List<GraphClass>();
-                        _chatsGraph2.Add(new GraphClass("Good", good, false));
-                        _chatsGraph2.Add(new GraphClass("Bad", bad, true));
-                        RadHtmlChart2.DataSource = _chatsGraph2;
-                        RadHtmlChart2.DataBind();
+                            Label10.Text = (highpcg).ToString() + "%";
+                            Label12.Text = (lowpcg).ToString() + "%";
+                            List<GraphClass> _chatsGraph2 = new List<GraphClass>();
+                            _chatsGraph2.Add(new GraphClass("Good", good, false));
+                            _chatsGraph2.Add(new GraphClass("Bad", bad, true));
+                            RadHtmlChart2.DataSource = _chatsGraph2;
+                            RadHtmlChart2.DataBind();
+                        }
+                        catch { }
                     }
-                    catch { }
                 }
                 conn2.Close();
             }
-            catch (Exception ex) { Console.WriteLine(ex.Message); }
+            catch (Exception ex) { MessageBox(ex.Message); }
         }
     }
 
@@ -311,7 +314,7 @@ public partial class RP_CallQuality_Range : System.Web.UI.Page
         try
         {
             Label lbl = new Label();
-            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
             Page.Controls.Add(lbl);
         }
         catch { }

@@ -95,7 +95,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
         {
             try
             {
-            RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / (_GraphTime.Count / 3));
+            RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 12);
              }catch{}
 
         }
@@ -104,7 +104,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
         {
             try
             {
-            RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / (_GraphMonth.Count / 3));
+            RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 12);
              }catch{}
 
         }
@@ -215,7 +215,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
         {
             try
             {
-                if (u.ToUpper().StartsWith(uri.ToUpper()))
+                if (u.ToUpper().StartsWith(uri.ToUpper() + "^"))
                 {
                     return u.Split('^')[1];
                 }
@@ -372,20 +372,23 @@ public partial class RP_RatingByURI : System.Web.UI.Page
                         
                     }catch{}
                 }
-                int ex2 = (100 * ex) / total;
-                Label10.Text = ex2.ToString() + "%";
+                if (total > 0)
+                {
+                    int ex2 = (100 * ex) / total;
+                    Label10.Text = ex2.ToString() + "%";
 
-                int g2 = (100 * g) / total;
-                Label12.Text = g2.ToString() + "%";
+                    int g2 = (100 * g) / total;
+                    Label12.Text = g2.ToString() + "%";
 
-                int fr2 = (100 * fr) / total;
-                Label14.Text = fr2.ToString() + "%";
+                    int fr2 = (100 * fr) / total;
+                    Label14.Text = fr2.ToString() + "%";
 
-                int po2 = (100 * po) / total;
-                Label16.Text = po2.ToString() + "%";
+                    int po2 = (100 * po) / total;
+                    Label16.Text = po2.ToString() + "%";
 
-                int rd2 = (100 * rd) / total;
-                Label18.Text = rd2.ToString() + "%";
+                    int rd2 = (100 * rd) / total;
+                    Label18.Text = rd2.ToString() + "%";
+                }
                 con.Close();
 
             }
@@ -410,7 +413,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
         try
         {
             Label lbl = new Label();
-            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
             Page.Controls.Add(lbl);
         }
         catch { }

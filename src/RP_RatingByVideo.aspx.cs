@@ -153,7 +153,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / Convert.ToInt32(_GraphTime.Count / 3));
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 12);
             }
             catch
             {
@@ -164,7 +164,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / Convert.ToInt32(_GraphMonth.Count / 3));
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 12);
             }
             catch
             {
@@ -259,7 +259,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
         {
             try
             {
-                if (str.ToUpper().StartsWith(uri.ToUpper()))
+                if (str.ToUpper().StartsWith(uri.ToUpper() + "^"))
                 {
                     return str.Split('^')[1];
                 }

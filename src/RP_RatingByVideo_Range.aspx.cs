@@ -162,7 +162,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / (_GraphTime.Count / 3));
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 12);
             }
             catch
             { }
@@ -171,7 +171,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / (_GraphMonth.Count / 3));
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 12);
             }
             catch
             { }
@@ -269,7 +269,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         {
             try
             {
-                if (str.ToUpper().StartsWith(uri.ToUpper()))
+                if (str.ToUpper().StartsWith(uri.ToUpper() + "^"))
                 {
                     return str.Split('^')[1];
                 }
@@ -426,7 +426,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         try
         {
             Label lbl = new Label();
-            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
             Page.Controls.Add(lbl);
         }
         catch

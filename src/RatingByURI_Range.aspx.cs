@@ -72,9 +72,9 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
         if (_GraphMonth.Count > 12)
             try { RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 6); } catch { }
         if (_GraphTime.Count > 24)
-            try { RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / (_GraphTime.Count / 3)); } catch { }
+            try { RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 12); } catch { }
         if (_GraphMonth.Count > 24)
-            try { RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / (_GraphMonth.Count / 3)); } catch { }
+            try { RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 12); } catch { }
 
         RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.RotationAngle = 0;
         RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.RotationAngle = 0;
@@ -166,7 +166,7 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
         {
             try
             {
-                if(s.ToUpper().StartsWith(uri.ToUpper()))
+                if(s.ToUpper().StartsWith(uri.ToUpper() + "^"))
                     return s.Split('^')[1];
             }
             catch { }
@@ -292,16 +292,19 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
                        
                     }
                 }
-                int fivepercent = (100 * five) / total;
-                Label10.Text = fivepercent.ToString() + "%";
-                int fourpercent = (100 * four) / total;
-                Label12.Text = fourpercent.ToString() + "%";
-                int threepercent = (100 * three) / total;
-                Label14.Text = threepercent.ToString() + "%";
-                int twopercent = (100 * two) / total;
-                Label16.Text = twopercent.ToString() + "%";
-                int onepercent = (100 * one) / total;
-                Label18.Text = onepercent.ToString() + "%";
+                if (total > 0)
+                {
+                    int fivepercent = (100 * five) / total;
+                    Label10.Text = fivepercent.ToString() + "%";
+                    int fourpercent = (100 * four) / total;
+                    Label12.Text = fourpercent.ToString() + "%";
+                    int threepercent = (100 * three) / total;
+                    Label14.Text = threepercent.ToString() + "%";
+                    int twopercent = (100 * two) / total;
+                    Label16.Text = twopercent.ToString() + "%";
+                    int onepercent = (100 * one) / total;
+                    Label18.Text = onepercent.ToString() + "%";
+                }
 
                 conn.Close();
             }
@@ -317,7 +320,7 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
         try
         {
             Label lbl = new Label();
-            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
             Page.Controls.Add(lbl);
         }
         catch

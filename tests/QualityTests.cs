@@ -107,6 +107,28 @@ namespace Tests
         }
 
         [Fact]
+        public void AudioRatingsForARangeWithoutFeedbackShowNoSharesAndNoError()
+        {
+            var browser = new Browser().WithServers();
+            browser.Get("RatingByURI_Range.aspx");
+            browser.Click("RatingByURI_Range.aspx", "ButtonShow", "RadDatePicker1", Day(-60), "RadDatePicker2", Day(-50));
+
+            Assert.Equal(new[] { "", "", "", "", "" }, Percentages(browser));
+            Assert.StartsWith("<!DOCTYPE", browser.Last.Body.TrimStart());
+        }
+
+        [Fact]
+        public void RatingPagesShowALoginFailureInAnIntactAlert()
+        {
+            var browser = new Browser();
+            browser.Get("Settings.aspx");
+            browser.Click("Settings.aspx", "RadButtonRTC", "RadRTCInstance", SqlStandIn.Server, "RadRTCUser", SqlStandIn.User, "RadRTCPassword", "wrong");
+            browser.Click("Settings.aspx", "RadCDRTest", "RadCDRInstance", SqlStandIn.Server, "RadCDRUser", SqlStandIn.User, "RadCDRPassword", SqlStandIn.Password);
+            foreach (string page in new[] { "RatingByURI_Range.aspx", "RP_RatingByURI.aspx", "RP_RatingByVideo_Range.aspx" })
+                Assert.Contains("window.alert('Login failed for user \\u0027reports\\u0027.", browser.Get(page).Body);
+        }
+
+        [Fact]
         public void VideoRatingsShowTheVideoFeedbackAndVideoIssues()
         {
             var browser = new Browser().WithServers();
