@@ -61,7 +61,7 @@ public class Settings : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
 
-        if (this.Page.IsPostBack == false || this.Page.IsPostBack)
+        if (this.Page.IsPostBack == false)
         {
             try
             {
@@ -569,7 +569,7 @@ public class Settings : System.Web.UI.Page
             {
                 try
                 {
-                    string[] parts = s.Split("^".ToCharArray());
+                    string[] parts = s.Split("^".ToCharArray(), 2);
                     cookie[parts[0]] = DR.StringCipher.Encrypt(parts[1], "CookieKeyPlaceholder");
                 }
                 catch

@@ -76,6 +76,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ServerChangedAfterSavingIsTheOneTestedAndSaved()
+        {
+            var browser = new Browser().WithServers();
+            browser.Click("Settings.aspx", "RadSave", "RadCDRPassword", "wrong");
+            Assert.EndsWith("redx.png", browser.Attribute("ImageCDR", "src"));
+
+            browser.Get("Settings.aspx");
+            Assert.Equal("wrong", browser.Value("RadCDRPassword"));
+        }
+
+        [Fact]
         public void AWrongPasswordOrServerShowsTheRedCross()
         {
             var browser = new Browser();
