@@ -829,7 +829,7 @@ public partial class Wallboard1 : System.Web.UI.Page
             }
             if (!String.IsNullOrEmpty(QUri))
             {
-                getRGStats(sdate.ToString(), edate.ToString(), QUri);
+                getRGStats(sdate.ToString("s"), edate.ToString("s"), QUri);
 
                 Task task1 = Task.Factory.StartNew(() => load1());
                 Task task3 = Task.Factory.StartNew(() => load3());
@@ -877,7 +877,7 @@ public partial class Wallboard1 : System.Web.UI.Page
 
             m.Title = title;
 
-            map.MarkersCollection.Add(m);
+            lock (map) map.MarkersCollection.Add(m);
         }
         catch { }
     }
@@ -1006,7 +1006,7 @@ public partial class Wallboard1 : System.Web.UI.Page
             _waitsec = 0;
             _absec = 0;
 
-            double avgwait = _calldetails.Where(x => x.Answered == "1").Average(x => x.Seconds);
+            double avgwait = _calldetails.Where(x => x.Answered == "1").Average(x => (double?)x.Seconds) ?? 0;
             _waitsec = (int)avgwait;
 
             double avgabandon = _calldetails.Where(x => x.Answered == "0").Average(x => x.Seconds);
@@ -1457,7 +1457,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                         string latlon = coord.Split(',')[0];
                         string mcoord = latlon + "," + coord.Split(',')[1];
 
-                        string metatitle = "<strong>" + HttpUtility.HtmlEncode(getAgent("sip:" + r.Agent)) + "</strong>" + "<br/>" + HttpUtility.HtmlEncode(r.Caller) + "<br/>" + HttpUtility.HtmlEncode(coord.Split(',')[2].Replace("  ", " ,")) + "<br/>" + HttpUtility.HtmlEncode(r.CallTime) + "<br/>" + HttpUtility.HtmlEncode(r.Workflow);
+                        string metatitle = "<strong>" + HttpUtility.HtmlEncode(getAgent(r.Agent)) + "</strong>" + "<br/>" + HttpUtility.HtmlEncode(r.Caller) + "<br/>" + HttpUtility.HtmlEncode(coord.Split(',')[2].Replace("  ", " ,")) + "<br/>" + HttpUtility.HtmlEncode(r.CallTime) + "<br/>" + HttpUtility.HtmlEncode(r.Workflow);
 
                         if (!String.IsNullOrEmpty(mcoord))
                         {

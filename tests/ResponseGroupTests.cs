@@ -85,6 +85,7 @@ namespace Tests
         public void WallboardCountsTheChosenPeriodInItsFiguresChartsAndAbandonGauge()
         {
             PageSession page = Wallboard(new Browser().WithServers(), 0);
+            page.UseCulture("de-DE");
             DateTime today = DateTime.Today, monday = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
             foreach (var period in new[] { new { Index = 0, From = today }, new { Index = 2, From = monday } })
             {
