@@ -93,8 +93,9 @@ public partial class RP_CDRSearch : System.Web.UI.Page
                 RadGrid1.DataBind();
                 conn.Close();
             }
-            catch
+            catch (Exception exp)
             {
+                MessageBox("Error:" + exp.Message);
             }
         }
     }
@@ -119,11 +120,11 @@ public partial class RP_CDRSearch : System.Web.UI.Page
                 DataTable tblData = new DataTable("HGIn");
                 da.Fill(tblData);
                 RadGrid1.DataSource = tblData.DefaultView;
-                RadGrid1.DataBind();
                 conn.Close();
             }
-            catch
+            catch (Exception exp)
             {
+                MessageBox("Error:" + exp.Message);
             }
         }
     }
@@ -136,7 +137,7 @@ public partial class RP_CDRSearch : System.Web.UI.Page
         try
         {
             Label lbl = new Label();
-            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
             Page.Controls.Add(lbl);
         }
         catch

@@ -139,8 +139,10 @@ public partial class Default2 : System.Web.UI.Page, System.Web.SessionState.IReq
                 }
                 conn.Close();
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                MessageBox(ex.Message);
+            }
         }
         RadGrid1.DataBind();
         RadHtmlChart1.DataBind();

@@ -63,6 +63,7 @@ namespace Tests
         {
             PageSession page = CallSearch("nobody@nowhere");
             page.Call("RadGrid1_NeedDataSource");
+            page.Call("RadGrid1.DataBind");
             string[][] grid = Browser.Rows(page.Render("RadGrid1"));
             Assert.Equal("CallTime", grid[0][0]);
             Assert.Single(grid);
