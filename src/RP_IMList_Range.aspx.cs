@@ -46,17 +46,13 @@ public partial class RP_IMList_Range : System.Web.UI.Page
             RadDatePicker1.SelectedDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
             RadDatePicker2.SelectedDate = new DateTime(DateTime.Now.AddDays(1).Year, DateTime.Now.AddDays(1).Month, DateTime.Now.AddDays(1).Day);
         }
-        this.startdate = RadDatePicker1.SelectedDate.Value;
-        this.enddate = RadDatePicker2.SelectedDate.Value;
+        this.startdate = RadDatePicker1.SelectedDate ?? DateTime.Today;
+        this.enddate = RadDatePicker2.SelectedDate ?? DateTime.Today.AddDays(1);
         try
         {
             //******* adjust timezone *********
             TimeSpan tspan = TimeZone.CurrentTimeZone.GetUtcOffset(System.DateTime.Now);
-            double val = Convert.ToDouble(tspan.Hours);
-            if (val < 0)
-            {
-                val = val * -1;
-            }
+            double val = -tspan.TotalHours;
             this.startdate = this.startdate.AddHours(val);
             this.enddate = this.enddate.AddHours(val);
         }
@@ -89,6 +85,10 @@ public partial class RP_IMList_Range : System.Web.UI.Page
             {
                 while (objRs.Read())
                 {
+                    if (objRs.GetDateTime(0) >= this.enddate)
+                    {
+                        continue;
+                    }
                     string messagebody = "";
                     if (objRs.GetInt32(1) != 3)
                     {
@@ -131,7 +131,7 @@ public partial class RP_IMList_Range : System.Web.UI.Page
         try
         {
             Label lbl = new Label();
-            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
             Page.Controls.Add(lbl);
         }
         catch
@@ -237,7 +237,7 @@ public partial class RP_IMList_Range : System.Web.UI.Page
         {
             try
             {
-                if (u.ToUpper().StartsWith(uri.ToUpper()))
+                if (u.ToUpper().StartsWith(uri.ToUpper() + "^"))
                 {
                     return u.Split('^')[1];
                 }

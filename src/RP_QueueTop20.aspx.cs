@@ -469,7 +469,7 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
         {
             try
             {
-                if (p.ToUpper().StartsWith(uri.ToUpper()))
+                if (p.ToUpper().StartsWith(uri.ToUpper() + "^"))
                 {
                     return (p.Split(new char[] { '^' })[1]);
                 }
@@ -486,7 +486,7 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
         {
             try
             {
-                if (p.StartsWith(uri))
+                if (p.StartsWith(uri + "^"))
                 {
                     return (p.Split(new char[] { '^' })[1]);
                 }
@@ -503,7 +503,7 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
         {
             try
             {
-                if (p.StartsWith(uri))
+                if (p.StartsWith(uri + "^"))
                 {
                     returnval = true;
                     break;

@@ -430,7 +430,7 @@ public partial class RP_QueueTop20_Range : System.Web.UI.Page
         {
             try
             {
-                if (str.StartsWith(uri))
+                if (str.StartsWith(uri + "^"))
                 {
                     return str.Split('^')[1];
                 }
@@ -447,7 +447,7 @@ public partial class RP_QueueTop20_Range : System.Web.UI.Page
         {
             try
             {
-                if (str.StartsWith(uri))
+                if (str.StartsWith(uri + "^"))
                 {
                     return str.Split('^')[1];
                 }
@@ -464,7 +464,7 @@ public partial class RP_QueueTop20_Range : System.Web.UI.Page
         {
             try
             {
-                if (str.StartsWith(uri))
+                if (str.StartsWith(uri + "^"))
                 {
                     found = true;
                     break;

@@ -86,8 +86,7 @@ public partial class RP_RGSUsage_Trend : System.Web.UI.Page
         {
             TimeSpan ts = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
 
-            double hours = Convert.ToDouble(ts.Hours);
-            if (hours < 0) { hours = hours * (-1); }
+            double hours = -ts.TotalHours;
             startdate = startdate.AddHours(hours);
             enddate = enddate.AddHours(hours);
 

@@ -150,11 +150,7 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
         {
             TimeSpan localZone = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
             TimeSpan zone = TimeSpan.Parse(localZone.ToString());
-            double hourOffset = Convert.ToDouble(zone.Hours);
-            if (hourOffset < 0)//keep positive
-            {
-                hourOffset = hourOffset * -1;
-            }
+            double hourOffset = -zone.TotalHours;
             startdate = startdate.AddHours(hourOffset);
             enddate = enddate.AddHours(hourOffset);
         }
@@ -190,8 +186,8 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
                 SqlCommand ReportCommand = new SqlCommand();
                 ReportCommand.Connection = ReportConnection;
                 ReportCommand.CommandText = "exec CdrRGSCallList @startdate, @enddate";
-                ReportCommand.Parameters.AddWithValue("@startdate", startdate.ToString());
-                ReportCommand.Parameters.AddWithValue("@enddate", enddate.ToString());
+                ReportCommand.Parameters.AddWithValue("@startdate", startdate.ToString("s"));
+                ReportCommand.Parameters.AddWithValue("@enddate", enddate.ToString("s"));
                 SqlDataReader returnedData = null;
                 returnedData = ReportCommand.ExecuteReader();
                 if (returnedData.HasRows)
@@ -278,7 +274,7 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
                                 string[] resultLocation = XMLCallResult.Split('\n');
                                 string[] location = resultLocation[0].Split(',');
                                 string xycoords = location[0] + "," + resultLocation[0].Split(',')[1];
-                                string titlehover = "<strong>" + getUserName("sip:" + r.Agent) + "</strong><br/>" + r.Caller + "<br/>" + resultLocation[0].Split(',')[2].Replace("  "," ,") + " (Answered)<br/>" + r.CallTime + "<br/>" + r.Workflow;
+                                string titlehover = "<strong>" + HttpUtility.HtmlEncode(getUserName("sip:" + r.Agent)) + "</strong><br/>" + HttpUtility.HtmlEncode(r.Caller) + "<br/>" + HttpUtility.HtmlEncode(resultLocation[0].Split(',')[2].Replace("  "," ,")) + " (Answered)<br/>" + r.CallTime + "<br/>" + HttpUtility.HtmlEncode(r.Workflow);
                                 if (string.IsNullOrEmpty(xycoords))
                                 {
                                 }
@@ -299,7 +295,7 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
                                 string[] resultLocation = XMLCallResult.Split('\n');
                                 string[] location = resultLocation[0].Split(',');
                                 string xycoords = location[0] + "," + resultLocation[0].Split(',')[1];
-                                string titlehover = "<strong>" + r.Agent + "</strong><br/>" + r.Caller + "<br/>" + resultLocation[0].Split(',')[2].Replace("  ", " ,") + " (Missed)<br/>" + r.CallTime + "<br/>" + r.Workflow;
+                                string titlehover = "<strong>" + HttpUtility.HtmlEncode(r.Agent) + "</strong><br/>" + HttpUtility.HtmlEncode(r.Caller) + "<br/>" + HttpUtility.HtmlEncode(resultLocation[0].Split(',')[2].Replace("  ", " ,")) + " (Missed)<br/>" + r.CallTime + "<br/>" + HttpUtility.HtmlEncode(r.Workflow);
                                 if (string.IsNullOrEmpty(xycoords))
                                 {
                                 }
@@ -485,7 +481,7 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
         {
             try
             {
-                if (u.ToUpper().StartsWith(uri.ToUpper()))
+                if (u.ToUpper().StartsWith(uri.ToUpper() + "^"))
                 {
                     return u.Split('^')[1];
                 }
@@ -504,7 +500,7 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
         {
             try
             {
-                if (u.StartsWith(uri))
+                if (u.StartsWith(uri + "^"))
                 {
                     return u.Split('^')[1];
                 }

@@ -241,7 +241,7 @@ public partial class RP_UsersTop20 : System.Web.UI.Page
         try
         {
             Label lbl = new Label();
-            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
             Page.Controls.Add(lbl);
         }
         catch
@@ -349,7 +349,7 @@ public partial class RP_UsersTop20 : System.Web.UI.Page
             try
             {
 
-                if (wf.StartsWith(uri))
+                if (wf.StartsWith(uri + "^"))
                 {
                     return wf.Split(Convert.ToChar("^"))[1];
                 }
@@ -368,7 +368,7 @@ public partial class RP_UsersTop20 : System.Web.UI.Page
             try
             {
 
-                if (wf.StartsWith(uri))
+                if (wf.StartsWith(uri + "^"))
                 {
                     return wf.Split(Convert.ToChar("^"))[1];
                 }
@@ -386,7 +386,7 @@ public partial class RP_UsersTop20 : System.Web.UI.Page
         {
             try
             {
-                if (wf.StartsWith(uri))
+                if (wf.StartsWith(uri + "^"))
                 {
                     t = true;
                     break;
@@ -405,7 +405,7 @@ public partial class RP_UsersTop20 : System.Web.UI.Page
         {
             try
             {
-                if (wf.StartsWith(uri))
+                if (wf.StartsWith(uri + "^"))
                 {
                     t = true;
                     break;

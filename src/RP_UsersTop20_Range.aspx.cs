@@ -398,7 +398,7 @@ public partial class RP_UsersTop20_Range : Page
 		{
 			try
 			{
-				if (user.StartsWith(uri))
+				if (user.StartsWith(uri + "^"))
 				{
 					return user.Split('^')[1];
 				}
@@ -418,7 +418,7 @@ public partial class RP_UsersTop20_Range : Page
 		{
 			try
 			{
-				if (user.StartsWith(uri))
+				if (user.StartsWith(uri + "^"))
 				{
 					return user.Split('^')[1];
 				}
@@ -438,7 +438,7 @@ public partial class RP_UsersTop20_Range : Page
 		{
 			try
 			{
-				if (user.StartsWith(uri))
+				if (user.StartsWith(uri + "^"))
 				{
 					result = true;
 					break;
@@ -459,7 +459,7 @@ public partial class RP_UsersTop20_Range : Page
 		{
 			try
 			{
-				if (user.StartsWith(uri))
+				if (user.StartsWith(uri + "^"))
 				{
 					result = true;
 					break;

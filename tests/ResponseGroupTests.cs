@@ -162,10 +162,38 @@ namespace Tests
             AssertTrend(i => Regex.Match(body, "id=\"[^\"]*_RadHtmlChart" + i + "\"[^>]*>(.*?)</div>", RegexOptions.Singleline).Value, 24, 8, 1, 5, 3, 5, 4, 1, 2);
         }
 
-        [Fact]
-        public void UsageTrendRangeChartsTheChosenDaysHourByHour()
+        [Collection("Server time zone")]
+        public class UsageTrendOnAServerEastOfUtc
+        {
+            [Fact]
+            public void ChartsTheLast24HoursUpToNow()
+            {
+                var browser = new Browser().WithServers();
+                Browser.UseTimeZone("Asia/Kolkata");
+                string body;
+                try
+                {
+                    body = browser.Get("RP_RGSUsage_Trend.aspx").Body;
+                }
+                finally
+                {
+                    Browser.UseTimeZone(null);
+                }
+                DateTime now = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "Asia/Kolkata");
+                string[][] chart = Browser.Rows(Regex.Match(body, "id=\"[^\"]*_RadHtmlChart1\"[^>]*>(.*?)</div>", RegexOptions.Singleline).Value);
+                DateTime[] hours = chart.Select(r => DateTime.Parse(r[0], CultureInfo.GetCultureInfo("en-US"))).ToArray();
+                Assert.True(hours.First() <= now.AddHours(-24) && hours.Last() <= now, hours.First() + " to " + hours.Last());
+                Assert.Equal(8, Browser.Sum(chart));
+            }
+        }
+
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("de-DE")]
+        public void UsageTrendRangeChartsTheChosenDaysHourByHour(string culture)
         {
             PageSession page = new Browser().WithServers().Open("RP_RGSUsage_Trend_Range.aspx");
+            page.UseCulture(culture);
             page.SetFromCall("CDRString", "makeDBConnString", "BOCCDRSettings", "LcsCDR");
             page.Call("adddata", DateTime.Today.AddDays(-3), DateTime.Today.AddDays(1));
             string[] sources = { "_soc", "_foc", "_sac", "_fac", "_slc", "_flc", "_avgdur", "_stc", "_ftc" };
@@ -185,9 +213,10 @@ namespace Tests
             Assert.Equal("/Settings.aspx", new Uri(new Uri("http://site/"), browser.Last.Location).AbsolutePath);
         }
 
-        static PageSession MissedCalls(Browser browser)
+        static PageSession MissedCalls(Browser browser, string culture = "en-US")
         {
             PageSession page = browser.Open("RP_RGS_MissedCalls_Range.aspx");
+            page.UseCulture(culture);
             page.SetFromCall("CDRString", "makeDBConnString", "BOCCDRSettings", "lcsCDR");
             page.Call("getWorkflows");
             page.Call("getUsers");
@@ -198,10 +227,12 @@ namespace Tests
             return page;
         }
 
-        [Fact]
-        public void MissedCallsListAndChartTheCallsNoAgentAnswered()
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("de-DE")]
+        public void MissedCallsListAndChartTheCallsNoAgentAnswered(string culture)
         {
-            PageSession page = MissedCalls(new Browser().WithServers());
+            PageSession page = MissedCalls(new Browser().WithServers(), culture);
 
             string[][] grid = Browser.Rows(page.Render("RadGrid1"));
             Assert.Equal(new[] { "CallTime", "Caller", "Workflow", "Agent", "OCId" }, grid[0]);

@@ -30,6 +30,15 @@ namespace Tests
             return session;
         }
 
+        // The CDR server saved with a wrong password: the reports show the login failure.
+        static Browser WithWrongCDRPassword()
+        {
+            var browser = new Browser();
+            browser.Get("Settings.aspx");
+            browser.Click("Settings.aspx", "RadCDRTest", "RadCDRInstance", SqlStandIn.Server, "RadCDRUser", SqlStandIn.User, "RadCDRPassword", "wrong");
+            return browser;
+        }
+
         static PageSession CallSearch(string text)
         {
             PageSession page = new Browser().WithServers().Open("CDRSearch.aspx");
@@ -104,6 +113,13 @@ namespace Tests
         }
 
         [Fact]
+        public void TopUsersShowALoginFailureInAnIntactAlert()
+        {
+            string body = WithWrongCDRPassword().Get("RP_UsersTop20.aspx").Body;
+            Assert.Contains("window.alert('Login failed for user \\u0027reports\\u0027.", body);
+        }
+
+        [Fact]
         public void TopUsersBetweenTwoDates()
         {
             PageSession page = RangePage("RP_UsersTop20_Range.aspx", "getUsers", DateTime.Today.AddDays(-2), DateTime.Today.AddDays(1));
@@ -145,6 +161,59 @@ namespace Tests
             // every message but the one of a week ago, newest first
             Assert.Equal(12, grid.Length);
             Assert.Equal("VPN keeps dropping on my laptop.", grid[11][5]);
+        }
+
+        [Fact]
+        public void InstantMessagesBeforeTheEndDate()
+        {
+            var browser = new Browser().WithServers();
+            browser.Get("RP_IMList_Range.aspx");
+            browser.Click("RP_IMList_Range.aspx", "RadDatePicker2", "RadDatePicker1", DateTime.Today.AddDays(-3).ToString("yyyy-MM-dd"), "RadDatePicker2", DateTime.Today.ToString("yyyy-MM-dd"));
+            string[][] grid = browser.Table("RadGrid1");
+            Assert.Contains(grid, r => r[5] == "VPN keeps dropping on my laptop.");
+            Assert.All(grid.Skip(1), r => Assert.True(DateTime.Parse(r[0], CultureInfo.GetCultureInfo("en-US")) < DateTime.Today, r[0]));
+        }
+
+        [Fact]
+        public void InstantMessagesWithTheStartDateClearedAreThoseOfToday()
+        {
+            var browser = new Browser().WithServers();
+            browser.Get("RP_IMList_Range.aspx");
+            Assert.Equal(200, browser.Click("RP_IMList_Range.aspx", "RadDatePicker1", "RadDatePicker1", "").Status);
+            string[][] grid = browser.Table("RadGrid1");
+            Assert.Contains(grid, r => r[5] == "Are you joining the 3 pm review?");
+            Assert.DoesNotContain(grid, r => r[5] == "Happy birthday, Emma!");
+        }
+
+        [Fact]
+        public void InstantMessagesShowALoginFailureInAnIntactAlert()
+        {
+            string body = WithWrongCDRPassword().Get("RP_IMList_Range.aspx").Body;
+            Assert.Contains("window.alert('Login failed for user \\u0027reports\\u0027.", body);
+        }
+
+        // A server 14 hours east of UTC: the day that began at least an hour ago starts 14 hours before its date in UTC,
+        // so it holds the last hour's messages whatever the hour.
+        [Collection("Server time zone")]
+        public class InstantMessagesOnAServerEastOfUtc
+        {
+            [Fact]
+            public void TheStartDateBeginsAtLocalMidnight()
+            {
+                var browser = new Browser().WithServers();
+                DateTime hourAgo = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow.AddHours(-1), "Pacific/Kiritimati");
+                Browser.UseTimeZone("Pacific/Kiritimati");
+                try
+                {
+                    browser.Get("RP_IMList_Range.aspx");
+                    browser.Click("RP_IMList_Range.aspx", "RadDatePicker1", "RadDatePicker1", hourAgo.ToString("yyyy-MM-dd"));
+                }
+                finally
+                {
+                    Browser.UseTimeZone(null);
+                }
+                Assert.Contains(browser.Table("RadGrid1"), r => r[5] == "Are you joining the 3 pm review?");
+            }
         }
     }
 }

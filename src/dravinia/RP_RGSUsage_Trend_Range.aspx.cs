@@ -65,15 +65,12 @@ namespace dravinia {
                 RadDatePicker1.SelectedDate = DateTime.Today;
                 RadDatePicker2.SelectedDate = DateTime.Today.AddDays(1);
             }
-            startdate = RadDatePicker1.SelectedDate.Value;
-            enddate = RadDatePicker2.SelectedDate.Value;
+            startdate = RadDatePicker1.SelectedDate ?? DateTime.Today;
+            enddate = RadDatePicker2.SelectedDate ?? DateTime.Today.AddDays(1);
 
             try {
                 TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-                double hours = Convert.ToDouble(offset.Hours);
-                if (hours < 0) {
-                    hours *= -1;
-                }
+                double hours = -offset.TotalHours;
                 startdate = startdate.AddHours(hours);
                 enddate = enddate.AddHours(hours);
             } catch {
@@ -107,8 +104,8 @@ namespace dravinia {
                     SqlCommand command = new SqlCommand();
                     command.Connection = connection;
                     command.CommandText = "exec CdrRGSUsageTrend @start, @end, '', 1, 1";
-                    command.Parameters.AddWithValue("@start", st.ToString());
-                    command.Parameters.AddWithValue("@end", end.ToString());
+                    command.Parameters.AddWithValue("@start", st.ToString("s"));
+                    command.Parameters.AddWithValue("@end", end.ToString("s"));
                     SqlDataReader reader = command.ExecuteReader();
                     if (reader.HasRows) {
                         while (reader.Read()) {
