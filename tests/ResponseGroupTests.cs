@@ -182,6 +182,7 @@ namespace Tests
                 DateTime now = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "Asia/Kolkata");
                 string[][] chart = Browser.Rows(Regex.Match(body, "id=\"[^\"]*_RadHtmlChart1\"[^>]*>(.*?)</div>", RegexOptions.Singleline).Value);
                 DateTime[] hours = chart.Select(r => DateTime.Parse(r[0], CultureInfo.GetCultureInfo("en-US"))).ToArray();
+                // with the offset added instead of subtracted the hours would run 10.5 h past now
                 Assert.True(hours.First() <= now.AddHours(-24) && hours.Last() <= now, hours.First() + " to " + hours.Last());
                 Assert.Equal(8, Browser.Sum(chart));
             }

@@ -192,8 +192,8 @@ namespace Tests
             Assert.Contains("window.alert('Login failed for user \\u0027reports\\u0027.", body);
         }
 
-        // A server 14 hours east of UTC: the day that began at least an hour ago starts 14 hours before its date in UTC,
-        // so it holds the last hour's messages whatever the hour.
+        // A server 14 hours east of UTC: the local day that began at least an hour ago begins 14 hours before its date in
+        // UTC (14 hours after it with the offset added), so it holds the last hour's messages at any hour.
         [Collection("Server time zone")]
         public class InstantMessagesOnAServerEastOfUtc
         {
