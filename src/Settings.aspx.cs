@@ -569,7 +569,7 @@ public class Settings : System.Web.UI.Page
             {
                 try
                 {
-                    string[] parts = s.Split("^".ToCharArray(), 2);
+                    string[] parts = s.Split("^".ToCharArray());
                     cookie[parts[0]] = DR.StringCipher.Encrypt(parts[1], "CookieKeyPlaceholder");
                 }
                 catch
