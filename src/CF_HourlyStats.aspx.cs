@@ -172,7 +172,7 @@ public partial class CF_HourlyStats : System.Web.UI.Page
         try
         {
             Label lbl = new Label();
-            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + msg + "')</script>";
+            lbl.Text = "<script language='javascript'>" + Environment.NewLine + "window.alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>";
             Page.Controls.Add(lbl);
         }
         catch { }

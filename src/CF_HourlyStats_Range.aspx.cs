@@ -242,11 +242,11 @@ public class CF_HourlyStats_Range : System.Web.UI.Page, System.Web.SessionState.
             conn.Open();
             SqlCommand cmd = new SqlCommand();
             cmd.Connection = conn;
-            DateTime cdate = (DateTime)RadDatePicker2.SelectedDate;
+            DateTime cdate = RadDatePicker2.SelectedDate ?? DateTime.Today.AddDays(1);
             cdate = cdate.AddDays(1);
             cmd.CommandText = "exec CdrConfActSumReport @startDate, @endDate, @pool, 60, 10";
-            cmd.Parameters.AddWithValue("@startDate", RadDatePicker1.SelectedDate.ToString());
-            cmd.Parameters.AddWithValue("@endDate", cdate.ToString());
+            cmd.Parameters.AddWithValue("@startDate", (RadDatePicker1.SelectedDate ?? DateTime.Today).ToString("s"));
+            cmd.Parameters.AddWithValue("@endDate", cdate.ToString("s"));
             cmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue.ToString());
             SqlDataReader rdr = null;
             rdr = cmd.ExecuteReader();

@@ -134,10 +134,7 @@ public partial class RP_FailureSummary : System.Web.UI.Page, System.Web.SessionS
         try
         {
             TimeSpan tmpts = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-            double hourdif = Convert.ToDouble(tmpts.Hours);
-
-            if (hourdif < 0)
-                hourdif = hourdif * -1;
+            double hourdif = -tmpts.TotalHours;
 
             startdate = startdate.AddHours(hourdif);
             enddate = enddate.AddHours(hourdif);
@@ -188,7 +185,7 @@ public partial class RP_FailureSummary : System.Web.UI.Page, System.Web.SessionS
                 SqlCommand sCmd = new SqlCommand();
                 sCmd.Connection = pConn;
 
-                sCmd.CommandText = "exec CdrAggregateFailureSummary '" + st.ToString() + "','" + end.ToString() + "',10";
+                sCmd.CommandText = "exec CdrAggregateFailureSummary '" + st.ToString("s") + "','" + end.ToString("s") + "',10";
 
                 SqlDataReader myReader = null;
 

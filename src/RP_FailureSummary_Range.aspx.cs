@@ -93,8 +93,8 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
             RadDatePicker1.SelectedDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
             RadDatePicker2.SelectedDate = DateTime.Now.Date.AddDays(1);
         }
-        startdate = (DateTime)RadDatePicker1.SelectedDate;
-        enddate = (DateTime)RadDatePicker2.SelectedDate;
+        startdate = RadDatePicker1.SelectedDate ?? DateTime.Today;
+        enddate = RadDatePicker2.SelectedDate ?? DateTime.Today.AddDays(1);
 
         _ses.Clear();
         _im.Clear();
@@ -113,11 +113,7 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
         try
         {
             TimeSpan tsp = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-            double off = Convert.ToDouble(tsp.Hours);
-            if (off < 0)
-            {
-                off = off * -1;
-            }
+            double off = -tsp.TotalHours;
             startdate = startdate.AddHours(off);
             enddate = enddate.AddHours(off);
         }

@@ -188,8 +188,8 @@ public class RP_P2PFailureSumary : System.Web.UI.Page
                 SqlCommand cmd = new SqlCommand();
                 cmd.Connection = con;
                 cmd.CommandText = "exec P2PFailureSummary @startdate, @enddate, @pool";
-                cmd.Parameters.AddWithValue("@startdate", startdate.ToString());
-                cmd.Parameters.AddWithValue("@enddate", enddate.ToString());
+                cmd.Parameters.AddWithValue("@startdate", startdate.ToString("s"));
+                cmd.Parameters.AddWithValue("@enddate", enddate.ToString("s"));
                 cmd.Parameters.AddWithValue("@pool", p);
                 SqlDataReader dr = null;
 
@@ -284,7 +284,7 @@ public class RP_P2PFailureSumary : System.Web.UI.Page
             if (n == 2)
                 retVal = "File Transfer";
             if (n == 3)
-                retVal = "Remove Assistance";
+                retVal = "Remote Assistance";
             if (n == 4)
                 retVal = "Application Sharing";
             if (n == 5)

@@ -152,17 +152,13 @@ public partial class RP_P2PFailureSummary_Range : System.Web.UI.Page
             RadDatePicker2.SelectedDate = DateTime.Now.Date.AddDays(1);
         }
 
-        startdate = RadDatePicker1.SelectedDate.Value;
-        enddate = RadDatePicker2.SelectedDate.Value;
+        startdate = RadDatePicker1.SelectedDate ?? DateTime.Today;
+        enddate = RadDatePicker2.SelectedDate ?? DateTime.Today.AddDays(1);
 
         try
         {
             TimeSpan z0 = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-            Double offSet = Convert.ToDouble(z0.Hours);
-            if (offSet < 0)
-            {
-                offSet = offSet * -1;
-            }
+            Double offSet = -z0.TotalHours;
 
             startdate = startdate.AddHours(offSet);
             enddate = enddate.AddHours(offSet);
@@ -229,8 +225,8 @@ public partial class RP_P2PFailureSummary_Range : System.Web.UI.Page
             SqlCommand icommandP = new SqlCommand();
             icommandP.Connection = IconnectHG;
             icommandP.CommandText = "exec P2PFailureSummary @startdate, @enddate, @pool";
-            icommandP.Parameters.AddWithValue("@startdate", startdate.ToString());
-            icommandP.Parameters.AddWithValue("@enddate", enddate.ToString());
+            icommandP.Parameters.AddWithValue("@startdate", startdate.ToString("s"));
+            icommandP.Parameters.AddWithValue("@enddate", enddate.ToString("s"));
             icommandP.Parameters.AddWithValue("@pool", (object)p ?? DBNull.Value);
             SqlDataReader Reader = null;
             Reader = icommandP.ExecuteReader();
@@ -330,7 +326,7 @@ public partial class RP_P2PFailureSummary_Range : System.Web.UI.Page
         {
             if (n == 1) { rval = "IM"; }
             if (n == 2) { rval = "File Transfer"; }
-            if (n == 3) { rval = "Remove Assistance"; }
+            if (n == 3) { rval = "Remote Assistance"; }
             if (n == 4) { rval = "Application Sharing"; }
             if (n == 5) { rval = "Audio"; }
             if (n == 6) { rval = "Video"; }

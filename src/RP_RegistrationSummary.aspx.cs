@@ -107,7 +107,7 @@ public partial class RP_RegistrationSummary : System.Web.UI.Page, System.Web.Ses
             getPools();
         }
 
-        adddata(startdate, enddate);
+        adddata(startdate.ToUniversalTime(), enddate.ToUniversalTime());
 
         RadHtmlChart1.DataSource = _total;
         RadHtmlChart1.DataBind();
@@ -133,7 +133,7 @@ public partial class RP_RegistrationSummary : System.Web.UI.Page, System.Web.Ses
                 SqlCommand sCmd = new SqlCommand();
                 sCmd.Connection = pConn;
 
-                sCmd.CommandText = "exec CdrRegistrationSummary '" + st.ToString() + "','" + end.ToString() + "', @pool ,1 ,1";
+                sCmd.CommandText = "exec CdrRegistrationSummary '" + st.ToString("s") + "','" + end.ToString("s") + "', @pool ,1 ,1";
                 sCmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue.ToString());
 
                 SqlDataReader myReader = null;

@@ -114,18 +114,14 @@ public partial class RP_RegistrationSummary_Range : System.Web.UI.Page
             RadDatePicker1.SelectedDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
             RadDatePicker2.SelectedDate = DateTime.Now.Date.AddDays(1);
         }
-        startdate = (DateTime)RadDatePicker1.SelectedDate;
-        enddate = (DateTime)RadDatePicker2.SelectedDate;
+        startdate = RadDatePicker1.SelectedDate ?? DateTime.Today;
+        enddate = RadDatePicker2.SelectedDate ?? DateTime.Today.AddDays(1);
 
         try
         {
             
             TimeSpan span = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-            double hrs = Convert.ToDouble(span.Hours);
-            if (hrs < 0)
-            {
-                hrs *= -1;
-            }
+            double hrs = -span.TotalHours;
             startdate = startdate.AddHours(hrs);
             enddate = enddate.AddHours(hrs);
         }

@@ -154,8 +154,7 @@ public class RP_UsageSummary : System.Web.UI.Page
         try
         {
             TimeSpan ts = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-            double adjust = Convert.ToDouble(ts.Hours);
-            if (adjust < 0) adjust *= -1;
+            double adjust = -ts.TotalHours;
             startdate = startdate.AddHours(adjust);
             enddate = enddate.AddHours(adjust);
         }
@@ -214,8 +213,8 @@ public class RP_UsageSummary : System.Web.UI.Page
             SqlCommand comm = new SqlCommand();
             comm.Connection = con;
             comm.CommandText = "exec CdrAggregateUsageSummary @start, @end, 10";
-            comm.Parameters.AddWithValue("@start", st.ToString());
-            comm.Parameters.AddWithValue("@end", end.ToString());
+            comm.Parameters.AddWithValue("@start", st.ToString("s"));
+            comm.Parameters.AddWithValue("@end", end.ToString("s"));
 
             SqlDataReader dr = null;
             dr = comm.ExecuteReader();

@@ -170,17 +170,13 @@ public class RP_UsageSummary_Range : System.Web.UI.Page
             RadDatePicker2.SelectedDate = DateTime.Now.Date.AddDays(1);
         }
 
-        startdate = (DateTime)RadDatePicker1.SelectedDate;
-        enddate = (DateTime)RadDatePicker2.SelectedDate;
+        startdate = RadDatePicker1.SelectedDate ?? DateTime.Today;
+        enddate = RadDatePicker2.SelectedDate ?? DateTime.Today.AddDays(1);
         try
         {
             //adjust for local time
             TimeSpan curZoneSpan = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-            double offset = Convert.ToDouble(curZoneSpan.Hours);
-            if (offset < 0)
-            {
-                offset = offset * -1;
-            }
+            double offset = -curZoneSpan.TotalHours;
             startdate = startdate.AddHours(offset);
             enddate = enddate.AddHours(offset);
         }

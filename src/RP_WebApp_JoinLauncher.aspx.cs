@@ -56,7 +56,7 @@ public partial class RP_WebApp_JoinLauncher : System.Web.UI.Page, System.Web.Ses
                 SqlCommand sCmd = new SqlCommand();
                 sCmd.Connection = pConn;
 
-                sCmd.CommandText = "exec GetJoinLauncherSummary '" + DateTime.Now.AddMonths(-1).ToString() + "','" + DateTime.Now.ToString() + "'";
+                sCmd.CommandText = "exec GetJoinLauncherSummary '" + DateTime.Now.AddMonths(-1).ToString("s") + "','" + DateTime.Now.ToString("s") + "'";
 
                 SqlDataAdapter sda = new SqlDataAdapter(sCmd);
 
@@ -91,7 +91,7 @@ public partial class RP_WebApp_JoinLauncher : System.Web.UI.Page, System.Web.Ses
                 SqlCommand sCmd = new SqlCommand();
                 sCmd.Connection = pConn;
 
-                sCmd.CommandText = "exec GetJoinLauncherDiagnosticSummary '" + DateTime.Now.AddMonths(-1).ToString() + "','" + DateTime.Now.ToString() + "'";
+                sCmd.CommandText = "exec GetJoinLauncherDiagnosticSummary '" + DateTime.Now.AddMonths(-1).ToString("s") + "','" + DateTime.Now.ToString("s") + "'";
 
                 SqlDataAdapter sda = new SqlDataAdapter(sCmd);
 

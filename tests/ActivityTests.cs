@@ -22,6 +22,17 @@ namespace Tests
         }
 
         [Fact]
+        public void RegistrationsOfTheLastDayUnderAGermanCulture()
+        {
+            PageSession page = UsageTests.German("RP_RegistrationSummary.aspx");
+            page.Call("getPools");
+            page.Call("adddata", DateTime.UtcNow.AddDays(-1), DateTime.UtcNow);
+            page.Assign("RadHtmlChart1.DataSource", "_total");
+            page.Call("RadHtmlChart1.DataBind");
+            Assert.Equal(16, Browser.Sum(Browser.Rows(page.Render("RadHtmlChart1"))));
+        }
+
+        [Fact]
         public void RegistrationsOfAPoolBetweenTwoDates()
         {
             PageSession page = new Browser().WithServers().Open("RP_RegistrationSummary_Range.aspx");
@@ -47,6 +58,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ConferenceActivityShowsALoginFailureInAnIntactAlert()
+        {
+            var browser = new Browser();
+            browser.Get("Settings.aspx");
+            browser.Click("Settings.aspx", "RadCDRTest", "RadCDRInstance", SqlStandIn.Server, "RadCDRUser", SqlStandIn.User, "RadCDRPassword", "wrong");
+            browser.Get("CF_HourlyStats.aspx");
+            Assert.Matches(@"window.alert\('Login failed for user \\u0027reports\\u0027\.[^'\n]*'\)</script>", browser.Last.Body);
+        }
+
+        [Fact]
         public void ConferenceActivityOfAPoolBetweenTwoDates()
         {
             PageSession page = new Browser().WithServers().Open("CF_HourlyStats_Range.aspx");
@@ -64,6 +85,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ConferenceActivityOfAPoolBetweenTwoDatesUnderAGermanCulture()
+        {
+            PageSession page = UsageTests.German("CF_HourlyStats_Range.aspx");
+            page.Call("RadDatePicker1.set_SelectedDate", DateTime.Today.AddDays(-2));
+            page.Call("RadDatePicker2.set_SelectedDate", DateTime.Today);
+            page.Call("getPools");
+            page.Call("loadgraphData");
+            Assert.Equal(5, Browser.Sum(Browser.Rows(page.Render("RadHtmlChart3"))));
+        }
+
+        [Fact]
         public void JoinLauncherSummariesOfTheLastMonth()
         {
             var browser = new Browser().WithServers();
@@ -72,6 +104,39 @@ namespace Tests
                 browser.Table("RadGrid1"));
             Assert.Equal(new[] { new[] { "DiagnosticId", "Description", "Count" }, new[] { "0", "Joined", "5" },
                 new[] { "3", "Plug-in not installed", "2" }, new[] { "5", "Meeting not found", "1" } }, browser.Table("RadGrid2"));
+        }
+
+        [Fact]
+        public void JoinLauncherSummariesUnderAGermanCulture()
+        {
+            PageSession page = UsageTests.German("RP_WebApp_JoinLauncher.aspx");
+            page.Call("RadGrid1_NeedDataSource");
+            page.Call("RadGrid2_NeedDataSource");
+            Assert.Contains(new[] { "Lync Web App", "5", "3" }, Browser.Rows(page.Render("RadGrid1")));
+            Assert.Contains(new[] { "0", "Joined", "5" }, Browser.Rows(page.Render("RadGrid2")));
+        }
+    }
+
+    // The registrations on a server five and a half hours east of UTC: the local hours of the last day.
+    [Collection("Server time zone")]
+    public class ActivityTimeZoneTests
+    {
+        [Fact]
+        public void RegistrationsEastOfUtcSinceThisHourYesterday()
+        {
+            var browser = new Browser().WithServers();
+            Browser.UseTimeZone("Asia/Kolkata");
+            try
+            {
+                browser.Get("RP_RegistrationSummary.aspx");
+            }
+            finally
+            {
+                Browser.UseTimeZone(null);
+            }
+            string[][] registrations = browser.Table("RadHtmlChart1");
+            Assert.All(registrations, point => Assert.Matches(":00:00 [AP]M$", point[0]));
+            Assert.Equal(16, Browser.Sum(registrations));
         }
     }
 }

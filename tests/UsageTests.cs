@@ -14,9 +14,28 @@ namespace Tests
         static readonly int[] FailureCharts = { 1, 2, 3, 4, 7, 8, 9, 10 };
         static readonly string[] FailureLists = { "_ses", "_im", "_audio", "_ap", "_conf", "_imconf", "_avconf", "_apconf" };
 
-        static string[][] Chart(string html, int n)
+        internal static string[][] Chart(string html, int n)
         {
             return Browser.Rows(Regex.Match(html, "id=\"[^\"]*_RadHtmlChart" + n + "\"[^>]*>(.*?)</div>", RegexOptions.Singleline).Groups[1].Value);
+        }
+
+        // A page opened behind its gate with its CDR connection, whose own calls then run under a German culture.
+        internal static PageSession German(string page)
+        {
+            PageSession session = new Browser().WithServers().Open(page);
+            session.SetFromCall("CDRString", "makeDBConnString", "BOCCDRSettings", "lcsCDR");
+            session.UseCulture("de-DE");
+            return session;
+        }
+
+        // The sum of the first chart of an hourly summary filled by its own adddata over the last day, under a German culture.
+        static double LastDaySessionsUnderAGermanCulture(string page)
+        {
+            PageSession session = German(page);
+            session.Call("adddata", DateTime.UtcNow.AddDays(-1), DateTime.UtcNow);
+            session.Assign("RadHtmlChart1.DataSource", "_ses");
+            session.Call("RadHtmlChart1.DataBind");
+            return Browser.Sum(Browser.Rows(session.Render("RadHtmlChart1")));
         }
 
         // The range pages' load after the gate: the step chosen in RadComboBox1, one adddata per step, the charts bound.
@@ -52,6 +71,12 @@ namespace Tests
         }
 
         [Fact]
+        public void UsageSummaryCountsTheLastDayUnderAGermanCulture()
+        {
+            Assert.Equal(15, LastDaySessionsUnderAGermanCulture("RP_UsageSummary.aspx"));
+        }
+
+        [Fact]
         public void UsageSummaryRangeShowsOnePointPerDay()
         {
             DateTime from = DateTime.Today.AddDays(-7), to = DateTime.Today.AddDays(1);
@@ -80,6 +105,12 @@ namespace Tests
                 Assert.Contains(Chart(html, n), point => point[1] != "0");
             }
             Assert.Equal(new double[] { 5, 1, 3, 1, 1, 1 }, new[] { 1, 2, 3, 4, 9, 10 }.Select(n => Browser.Sum(Chart(html, n))));
+        }
+
+        [Fact]
+        public void FailureSummaryCountsTheLastDayUnderAGermanCulture()
+        {
+            Assert.Equal(5, LastDaySessionsUnderAGermanCulture("RP_FailureSummary.aspx"));
         }
 
         [Fact]
@@ -133,6 +164,51 @@ namespace Tests
             Assert.Contains(new[] { "4", "2", "IM", "Expected Failure", "fepool01.corp.example.com", "2" }, grid);
             Assert.Contains(new[] { "6", "2", "Audio", "Success", "fepool02.corp.example.com", "4" }, grid);
             Assert.Equal(13, grid.Length);
+        }
+
+        [Fact]
+        public void P2PFailureSummaryRangeShowsEachPoolsSessionsUnderAGermanCulture()
+        {
+            PageSession page = German("RP_P2PFailureSummary_Range.aspx");
+            page.Set("startdate", DateTime.Today.AddDays(-7));
+            page.Set("enddate", DateTime.Today.AddDays(1));
+            page.Call("RadGrid1_NeedDataSource");
+            Assert.Equal(13, Browser.Rows(page.Render("RadGrid1")).Length);
+        }
+    }
+
+    // The hourly summaries on a server five and a half hours east of UTC: the local hours of the last day.
+    [Collection("Server time zone")]
+    public class UsageTimeZoneTests
+    {
+        static string[][] FirstChartInKolkata(string page)
+        {
+            var browser = new Browser().WithServers();
+            Browser.UseTimeZone("Asia/Kolkata");
+            try
+            {
+                return UsageTests.Chart(browser.Get(page).Body, 1);
+            }
+            finally
+            {
+                Browser.UseTimeZone(null);
+            }
+        }
+
+        [Fact]
+        public void UsageSummaryEastOfUtcShowsTheLastDayHourByHour()
+        {
+            string[][] sessions = FirstChartInKolkata("RP_UsageSummary.aspx");
+            Assert.All(sessions, point => Assert.Matches(":00:00 [AP]M$", point[0]));
+            Assert.Equal(15, Browser.Sum(sessions));
+        }
+
+        [Fact]
+        public void FailureSummaryEastOfUtcShowsTheLastDayHourByHour()
+        {
+            string[][] failed = FirstChartInKolkata("RP_FailureSummary.aspx");
+            Assert.All(failed, point => Assert.Matches(":00:00 [AP]M$", point[0]));
+            Assert.Equal(5, Browser.Sum(failed));
         }
     }
 }
