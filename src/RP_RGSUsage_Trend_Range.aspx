@@ -1,4 +1,4 @@
-<%@ Page Title="Response Group usage trend (range)" Language="C#" MasterPageFile="~/MasterPage.master" AutoEventWireup="true" CodeBehind="dravinia/RP_RGSUsage_Trend_Range.aspx.cs" Inherits="dravinia.RP_RGSUsage_Trend_Range" %>
+<%@ Page Title="Response Group usage trend (range)" Language="C#" MasterPageFile="~/MasterPage.master" AutoEventWireup="true" CodeBehind="RP_RGSUsage_Trend_Range.aspx.cs" Inherits="dravinia.RP_RGSUsage_Trend_Range" %>
 <asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <telerik:RadSkinManager ID="RadSkinManager1" runat="server" />
     <telerik:RadFormDecorator ID="RadFormDecorator1" runat="server" />

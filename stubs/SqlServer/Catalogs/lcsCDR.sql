@@ -189,7 +189,7 @@ INSERT INTO SessionDetails VALUES
 (ago(45), 305, ago(45), ago(36), 4, 42, 16, 2, 200, NULL),
 (ago(2000), 306, ago(2000), ago(1998), 6, 42, 16, 2, 200, NULL);
 
--- Response Group pages (Default2, Wallboard1, LD_ParkedCalls, RP_RGSUsage_Trend, dravinia/RP_RGSUsage_Trend_Range,
+-- Response Group pages (Default2, Wallboard1, LD_ParkedCalls, RP_RGSUsage_Trend, RP_RGSUsage_Trend_Range,
 -- RP_RGS_MissedCalls_Range): Help Desk calls of the last minutes, one answered and one that David missed and the caller
 -- abandoned, so today has both once its first minutes are past; and one answered two days ago, ten minutes after this
 -- time of day, for the wallboard's same-hour chart.

@@ -1,7 +1,7 @@
 // Stand-in for SQL Server: procedure lcsCDR.dbo.CdrRGSUsageTrend — the Response Group calls of [@StartTime, @EndTime),
 // hour by hour (UTC): received, offered to no agent, answered, abandoned, agent offers answered and missed, average
 // duration in seconds, and calls answered or abandoned after an agent had missed them. Read by RP_RGSUsage_Trend and
-// dravinia/RP_RGSUsage_Trend_Range; both pass '', 1, 1 for the last three parameters, which are not used here.
+// RP_RGSUsage_Trend_Range; both pass '', 1, 1 for the last three parameters, which are not used here.
 namespace SqlServerStandIn;
 
 public sealed class CdrRGSUsageTrend : StoredProcedure
