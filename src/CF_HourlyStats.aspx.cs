@@ -208,7 +208,7 @@ public partial class CF_HourlyStats : System.Web.UI.Page
                 sqlcmd.CommandText = "exec CdrConfActSumReport @starttime, @endtime, @pool, 60, 10";
                 sqlcmd.Parameters.AddWithValue("@starttime", DateTime.Now.AddDays(-1));
                 sqlcmd.Parameters.AddWithValue("@endtime", DateTime.Now);
-                sqlcmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue.ToString());
+                sqlcmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue);
 
                 SqlDataReader dr = null;
 

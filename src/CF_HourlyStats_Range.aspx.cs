@@ -247,7 +247,7 @@ public class CF_HourlyStats_Range : System.Web.UI.Page, System.Web.SessionState.
             cmd.CommandText = "exec CdrConfActSumReport @startDate, @endDate, @pool, 60, 10";
             cmd.Parameters.AddWithValue("@startDate", (RadDatePicker1.SelectedDate ?? DateTime.Today).ToString("s"));
             cmd.Parameters.AddWithValue("@endDate", cdate.ToString("s"));
-            cmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue.ToString());
+            cmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue);
             SqlDataReader rdr = null;
             rdr = cmd.ExecuteReader();
             if (rdr.HasRows)

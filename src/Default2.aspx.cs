@@ -129,7 +129,7 @@ public partial class Default2 : System.Web.UI.Page, System.Web.SessionState.IReq
                 {
                     try
                     {
-                        getQCalls(myrdr.GetGuid(1).ToString(), myrdr.GetString(0).ToString());
+                        getQCalls(myrdr.GetGuid(1).ToString(), myrdr.GetString(0));
                     }
                     catch (Exception ex)
                     {

@@ -151,13 +151,13 @@ public partial class RP_CallQuality : System.Web.UI.Page
             if (r.HasRows) {
                 while (r.Read()) {
                     try {
-                        if (r.GetString(0).ToString() != "Unknown") {
-                            _chatsGraph.Add(new GraphClass(r.GetString(0).ToString(), Convert.ToDouble(r.GetInt32(1)), false));
+                        if (r.GetString(0) != "Unknown") {
+                            _chatsGraph.Add(new GraphClass(r.GetString(0), Convert.ToDouble(r.GetInt32(1)), false));
                         }
                         try {
-                            if (r.GetString(0).ToString().Substring(0, 1) == "1" | r.GetString(0).ToString().Substring(0, 1) == "9") {
+                            if (r.GetString(0).Substring(0, 1) == "1" | r.GetString(0).Substring(0, 1) == "9") {
                                 good = good + Convert.ToDouble(r.GetInt32(1));
-                            } else if (r.GetString(0).ToString().Substring(0, 1) != "U") {
+                            } else if (r.GetString(0).Substring(0, 1) != "U") {
                                 bad = bad + Convert.ToDouble(r.GetInt32(1));
                             }
                         } catch { }

@@ -272,13 +272,13 @@ public partial class RP_CallQuality_Range : System.Web.UI.Page
                     {
                         try
                         {
-                            if (dr.GetString(0).ToString() != "Unknown") 
-                                _chatsGraph.Add(new GraphClass(dr.GetString(0).ToString(), Convert.ToDouble(dr.GetInt32(1)), false));
+                            if (dr.GetString(0) != "Unknown") 
+                                _chatsGraph.Add(new GraphClass(dr.GetString(0), Convert.ToDouble(dr.GetInt32(1)), false));
                             try
                             {
-                                if (dr.GetString(0).ToString().Substring(0,1) == "1" | dr.GetString(0).ToString().Substring(0, 1) == "9")
+                                if (dr.GetString(0).Substring(0,1) == "1" | dr.GetString(0).Substring(0, 1) == "9")
                                     good = good + Convert.ToDouble(dr.GetInt32(1));
-                                else if (dr.GetString(0).ToString().Substring(0, 1) != "U")
+                                else if (dr.GetString(0).Substring(0, 1) != "U")
                                     bad = bad + Convert.ToDouble(dr.GetInt32(1));
                             }
                             catch { }

@@ -108,7 +108,7 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
         _apconf.Clear();
         _audiodurconf.Clear();
 
-        inc = RadComboBox1.SelectedValue.ToString();
+        inc = RadComboBox1.SelectedValue;
 
         try
         {

@@ -208,7 +208,7 @@ public partial class RP_IMList_Range : System.Web.UI.Page
                 {
                     try
                     {
-                        UsersUri.Add(objRs.GetString(0).ToString() + "^" + objRs.GetString(1).ToString());
+                        UsersUri.Add(objRs.GetString(0) + "^" + objRs.GetString(1));
                     }
                     catch (Exception er1)
                     {

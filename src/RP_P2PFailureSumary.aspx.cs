@@ -158,7 +158,7 @@ public class RP_P2PFailureSumary : System.Web.UI.Page
                     {
                         try
                         {
-                            addPool(dr.GetString(0).ToString());
+                            addPool(dr.GetString(0));
                         }
                         catch { }
                     }

@@ -189,7 +189,7 @@ public partial class RP_P2PFailureSummary_Range : System.Web.UI.Page
                 {
                     try
                     {
-                        addPool( Reader.GetString(0).ToString());
+                        addPool( Reader.GetString(0));
 
                     }
                     catch

@@ -214,9 +214,9 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
 
                     try
                     {
-                        if (isRG("sip:" + dr.GetString(2).ToString()) == true)
+                        if (isRG("sip:" + dr.GetString(2)) == true)
                         {
-                            _data.Add(new DataClass(getRGName("sip:" + dr.GetString(2).ToString()), Convert.ToDouble(dr.GetInt32(0))));
+                            _data.Add(new DataClass(getRGName("sip:" + dr.GetString(2)), Convert.ToDouble(dr.GetInt32(0))));
                         }
 
 
@@ -284,9 +284,9 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
 
                     try
                     {
-                        if (isRG("sip:" + dr.GetString(2).ToString()) == true)
+                        if (isRG("sip:" + dr.GetString(2)) == true)
                         {
-                            _data2.Add(new DataClass(getRGName("sip:" + dr.GetString(2).ToString()), Convert.ToDouble(dr.GetInt32(1))));
+                            _data2.Add(new DataClass(getRGName("sip:" + dr.GetString(2)), Convert.ToDouble(dr.GetInt32(1))));
                         }
 
 
@@ -381,7 +381,7 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
                 {
                     try
                     {
-                        RGUri.Add(dr.GetString(0).ToString() + "^" + dr.GetString(1).ToString());
+                        RGUri.Add(dr.GetString(0) + "^" + dr.GetString(1));
                     }
                     catch
                     {
@@ -435,7 +435,7 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
                 {
                     try
                     {
-                        UsersUri.Add(dr.GetString(0).ToString() + "^" + dr.GetString(1).ToString());
+                        UsersUri.Add(dr.GetString(0) + "^" + dr.GetString(1));
                     }
                     catch
                     {

@@ -422,7 +422,7 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
                     {
                         try
                         {
-                            RGUri.Add(returnedData.GetString(0).ToString() + "^" + returnedData.GetString(1).ToString());
+                            RGUri.Add(returnedData.GetString(0) + "^" + returnedData.GetString(1));
                         }
                         catch
                         {
@@ -458,7 +458,7 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
                     {
                         try
                         {
-                            UsersUri.Add(returnedData.GetString(0).ToString() + "^" + returnedData.GetString(1).ToString());
+                            UsersUri.Add(returnedData.GetString(0) + "^" + returnedData.GetString(1));
                         }
                         catch
                         {

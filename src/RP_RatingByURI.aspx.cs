@@ -182,7 +182,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
                     {
                         try
                         {
-                            UsersUri.Add(dr.GetString(0).ToString() + "^" + dr.GetString(1).ToString());
+                            UsersUri.Add(dr.GetString(0) + "^" + dr.GetString(1));
                         }
                         catch
                         { }
@@ -627,7 +627,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
                     try
                     {
                         cnt = Convert.ToDouble(dr.GetInt32(1));
-                        val = dr.GetString(0).ToString();
+                        val = dr.GetString(0);
 
                         _GraphIssue.Add(new GraphClass(val, cnt, false));
 

@@ -237,7 +237,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
                     {
                         try
                         {
-                            UsersUri.Add(rdr.GetString(0).ToString() + "^" + rdr.GetString(1).ToString());
+                            UsersUri.Add(rdr.GetString(0) + "^" + rdr.GetString(1));
                         }
                         catch
                         {
@@ -439,7 +439,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
                 {
                     try
                     {
-                        gridClass.Add(new GridClass(getUserName(rdr.GetString(0).ToString()), Convert.ToDouble(rdr.GetDecimal(1))));
+                        gridClass.Add(new GridClass(getUserName(rdr.GetString(0)), Convert.ToDouble(rdr.GetDecimal(1))));
                     }
                     catch
                     {
@@ -565,7 +565,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
                     try
                     {
                         val = Convert.ToDouble(rdr.GetInt32(1));
-                        rating = rdr.GetString(0).ToString();
+                        rating = rdr.GetString(0);
                         _GraphIssue.Add(new GraphClass(rating, val, false));
                     }
                     catch

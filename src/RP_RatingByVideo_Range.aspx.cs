@@ -244,7 +244,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
                 {
                     try
                     {
-                        UsersUri.Add(sqldatareader.GetString(0).ToString() + "^" + sqldatareader.GetString(1).ToString());
+                        UsersUri.Add(sqldatareader.GetString(0) + "^" + sqldatareader.GetString(1));
                     }
                     catch
                     { }
@@ -458,7 +458,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
             {
                 try
                 {
-                    _Grid.Add(new GridClass(getUserName(sqldatareader.GetString(0).ToString()), Convert.ToDouble(sqldatareader.GetDecimal(1))));
+                    _Grid.Add(new GridClass(getUserName(sqldatareader.GetString(0)), Convert.ToDouble(sqldatareader.GetDecimal(1))));
                 }
                 catch
                 { }
@@ -597,7 +597,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
                 try
                 {
                     cnt = Convert.ToDouble(sqldatareader.GetInt32(1));
-                    val = sqldatareader.GetString(0).ToString();
+                    val = sqldatareader.GetString(0);
                     _GraphIssue.Add(new GraphClass(val, cnt, false));
                 }
                 catch

@@ -134,7 +134,7 @@ public partial class RP_RegistrationSummary : System.Web.UI.Page, System.Web.Ses
                 sCmd.Connection = pConn;
 
                 sCmd.CommandText = "exec CdrRegistrationSummary '" + st.ToString("s") + "','" + end.ToString("s") + "', @pool ,1 ,1";
-                sCmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue.ToString());
+                sCmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue);
 
                 SqlDataReader myReader = null;
 

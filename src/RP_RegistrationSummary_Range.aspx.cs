@@ -172,7 +172,7 @@ public partial class RP_RegistrationSummary_Range : System.Web.UI.Page
             cmd.CommandText = "exec CdrRegistrationSummary @st, @end, @pool, 1, 1";
             cmd.Parameters.AddWithValue("@st", st);
             cmd.Parameters.AddWithValue("@end", end);
-            cmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue.ToString());
+            cmd.Parameters.AddWithValue("@pool", RadComboBox1.SelectedValue);
 
             cmd.Connection = sqlConnection1;
 

@@ -198,7 +198,7 @@ public class RP_UsageSummary_Range : System.Web.UI.Page
         _apconf.Clear();
         _audiodurconf.Clear();
 
-        inc = RadComboBox1.SelectedValue.ToString();
+        inc = RadComboBox1.SelectedValue;
 
         if (inc == "Hourly")
         {

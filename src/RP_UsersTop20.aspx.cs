@@ -144,9 +144,9 @@ public partial class RP_UsersTop20 : System.Web.UI.Page
                     }
                     try
                     {
-                        if (isUser("sip:" + objRs.GetString(2).ToString()))
+                        if (isUser("sip:" + objRs.GetString(2)))
                         {
-                            _data.Add(new DataClass(getUserName("sip:" + objRs.GetString(2).ToString()), Convert.ToDouble( objRs.GetInt32(0))));
+                            _data.Add(new DataClass(getUserName("sip:" + objRs.GetString(2)), Convert.ToDouble( objRs.GetInt32(0))));
                         }
                     }
                     catch (Exception er1)
@@ -192,9 +192,9 @@ public partial class RP_UsersTop20 : System.Web.UI.Page
                     }
                     try
                     {
-                        if (isUser("sip:" + objRs.GetString(2).ToString()))
+                        if (isUser("sip:" + objRs.GetString(2)))
                         {
-                            _data2.Add(new DataClass(getUserName("sip:" + objRs.GetString(2).ToString()), Convert.ToDouble( objRs.GetInt32(1))));
+                            _data2.Add(new DataClass(getUserName("sip:" + objRs.GetString(2)), Convert.ToDouble( objRs.GetInt32(1))));
                         }
                     }
                     catch (Exception er1)
@@ -274,7 +274,7 @@ public partial class RP_UsersTop20 : System.Web.UI.Page
                 {
                     try
                     {
-                        RGUri.Add(objRs.GetString(0).ToString() + "^" + objRs.GetString(1).ToString());
+                        RGUri.Add(objRs.GetString(0) + "^" + objRs.GetString(1));
                     }
                     catch (Exception er1)
                     {
@@ -319,7 +319,7 @@ public partial class RP_UsersTop20 : System.Web.UI.Page
                 {
                     try
                     {
-                        UsersUri.Add(objRs.GetString(0).ToString() + "^" + objRs.GetString(1).ToString());
+                        UsersUri.Add(objRs.GetString(0) + "^" + objRs.GetString(1));
                     }
                     catch (Exception er1)
                     {

@@ -219,9 +219,9 @@ public partial class RP_UsersTop20_Range : Page
 
 						try
 						{
-							if (isUser("sip:" + reader.GetString(2).ToString()))
+							if (isUser("sip:" + reader.GetString(2)))
 							{
-								_data.Add(new DataClass(getUserName("sip:" + reader.GetString(2).ToString()), Convert.ToDouble(reader.GetInt32(0))));
+								_data.Add(new DataClass(getUserName("sip:" + reader.GetString(2)), Convert.ToDouble(reader.GetInt32(0))));
 							}
 						}
 						catch (Exception ex)
@@ -268,9 +268,9 @@ public partial class RP_UsersTop20_Range : Page
 
 						try
 						{
-							if (isUser("sip:" + reader.GetString(2).ToString()))
+							if (isUser("sip:" + reader.GetString(2)))
 							{
-								_data2.Add(new DataClass(getUserName("sip:" + reader.GetString(2).ToString()), Convert.ToDouble(reader.GetInt32(1))));
+								_data2.Add(new DataClass(getUserName("sip:" + reader.GetString(2)), Convert.ToDouble(reader.GetInt32(1))));
 							}
 						}
 						catch (Exception ex)
@@ -337,7 +337,7 @@ public partial class RP_UsersTop20_Range : Page
 					{
 						try
 						{
-							RGUri.Add(reader.GetString(0).ToString() + "^" + reader.GetString(1).ToString());
+							RGUri.Add(reader.GetString(0) + "^" + reader.GetString(1));
 						}
 						catch
 						{ }
@@ -374,7 +374,7 @@ public partial class RP_UsersTop20_Range : Page
 					{
 						try
 						{
-							UsersUri.Add(reader.GetString(0).ToString() + "^" + reader.GetString(1).ToString());
+							UsersUri.Add(reader.GetString(0) + "^" + reader.GetString(1));
 						}
 						catch
 						{ }

@@ -143,7 +143,7 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
                     {
                         try
                         {
-                            UsersUri.Add(reader.GetString(0).ToString() + "^" + reader.GetString(1).ToString());
+                            UsersUri.Add(reader.GetString(0) + "^" + reader.GetString(1));
                         }
                         catch
                         {
@@ -380,7 +380,7 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
                 {
                     try
                     {
-                        RGrid.Add(new GridClass(getUserName(reader.GetString(0).ToString()), Convert.ToDouble(reader.GetDecimal(1))));
+                        RGrid.Add(new GridClass(getUserName(reader.GetString(0)), Convert.ToDouble(reader.GetDecimal(1))));
                     }
                     catch
                     {
@@ -513,7 +513,7 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
                     try
                     {
                         value = Convert.ToDouble(reader.GetInt32(1));
-                        label = reader.GetString(0).ToString();
+                        label = reader.GetString(0);
                         _GraphIssue.Add(new GraphClass(label, value, false));
                     }
                     catch

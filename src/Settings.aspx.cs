@@ -702,7 +702,7 @@ public class Settings : System.Web.UI.Page
             }
             catch (Exception t)
             {
-                Console.WriteLine(t.Message.ToString());
+                Console.WriteLine(t.Message);
             }
             finally
             {

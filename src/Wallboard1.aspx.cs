@@ -284,7 +284,7 @@ public partial class Wallboard1 : System.Web.UI.Page
             loadAgents();
 
             Qname = comboGroups.SelectedItem.ToString();
-            QID = comboGroups.SelectedValue.ToString();
+            QID = comboGroups.SelectedValue;
 
                 mapTimer.Interval = 45000;
 
@@ -306,7 +306,7 @@ public partial class Wallboard1 : System.Web.UI.Page
             }
             else
             {
-                myInterval = comboInterval.SelectedValue.ToString();
+                myInterval = comboInterval.SelectedValue;
 
                 if (comboDate.SelectedValue == "Month")
                 {
@@ -362,7 +362,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                 loadAgents();
 
                 Qname = comboGroups.SelectedItem.ToString();
-                QID = comboGroups.SelectedValue.ToString();
+                QID = comboGroups.SelectedValue;
 
                 callsTimer_Tick(null, null);
                 cdrTimer_Tick(null, null);
@@ -595,7 +595,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                 {
                     try
                     {
-                        string item = reader.GetString(0).ToString().Replace("sip:", "").ToUpper() + "^" + reader.GetString(1).ToString();
+                        string item = reader.GetString(0).Replace("sip:", "").ToUpper() + "^" + reader.GetString(1);
 
                         Agents.Add(item);
                     }
@@ -615,12 +615,12 @@ public partial class Wallboard1 : System.Web.UI.Page
             sdate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
             edate = sdate.AddMonths(1);
 
-            if (comboDate.SelectedValue.ToString() == "Today")
+            if (comboDate.SelectedValue == "Today")
             {
                 sdate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
                 edate = sdate.AddDays(1);
             }
-            if (comboDate.SelectedValue.ToString() == "WeekMonday")
+            if (comboDate.SelectedValue == "WeekMonday")
             {
                 sdate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
                 edate = sdate.AddDays(1);
@@ -630,7 +630,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                 }
                 edate = sdate.AddDays(7);
             }
-            if (comboDate.SelectedValue.ToString() == "WeekSunday")
+            if (comboDate.SelectedValue == "WeekSunday")
             {
                 sdate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
                 edate = sdate.AddDays(1);
@@ -642,7 +642,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                 edate = sdate.AddDays(7); ;
             }
 
-            if (comboDate.SelectedValue.ToString() == "Month")
+            if (comboDate.SelectedValue == "Month")
             {
                 sdate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                 edate = sdate.AddMonths(1);
@@ -820,7 +820,7 @@ public partial class Wallboard1 : System.Web.UI.Page
         try
         {
             Qname = comboGroups.SelectedItem.ToString();
-            QID = comboGroups.SelectedValue.ToString();
+            QID = comboGroups.SelectedValue;
             QUri = getQUri(QID);
 
             if (string.IsNullOrEmpty(QUri))
@@ -925,16 +925,16 @@ public partial class Wallboard1 : System.Web.UI.Page
 
                     try
                     {
-                        if (!allRGCalls.Contains(reader.GetString(0).ToString()))
+                        if (!allRGCalls.Contains(reader.GetString(0)))
                         {
-                            allRGCalls.Add(reader.GetString(0).ToString());
+                            allRGCalls.Add(reader.GetString(0));
                         }
 
                         if (reader.GetInt32(7) == 1)
                         {
-                            ansRGCalls.Add(reader.GetString(0).ToString());
+                            ansRGCalls.Add(reader.GetString(0));
 
-                            addCallAns(reader.GetString(5).ToString());
+                            addCallAns(reader.GetString(5));
                         }
 
                         try
@@ -945,7 +945,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                                 {
                                     TimeSpan ts = reader.GetDateTime(12) - reader.GetDateTime(9);
                                     int seconds = (int)ts.TotalSeconds;
-                                    _calldetails.Add(new RGAband(reader.GetString(0).ToString(), "0", "None", seconds));
+                                    _calldetails.Add(new RGAband(reader.GetString(0), "0", "None", seconds));
                                 }
                                 catch { }
                             }
@@ -953,7 +953,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                             {
                                 TimeSpan ts = reader.GetDateTime(11) - reader.GetDateTime(9);
                                 int seconds = (int)ts.TotalSeconds;
-                                _calldetails.Add(new RGAband(reader.GetString(0).ToString(), "1", reader.GetString(5).ToString(), seconds));
+                                _calldetails.Add(new RGAband(reader.GetString(0), "1", reader.GetString(5), seconds));
                             }
                         }
                         catch
@@ -962,7 +962,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                             {
                                 TimeSpan ts = reader.GetDateTime(12) - reader.GetDateTime(9);
                                 int seconds = (int)ts.TotalSeconds;
-                                _calldetails.Add(new RGAband(reader.GetString(0).ToString(), "0", "None", seconds));
+                                _calldetails.Add(new RGAband(reader.GetString(0), "0", "None", seconds));
                             }
                             catch { }
                         }
@@ -971,7 +971,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                     {
                         System.Diagnostics.StackTrace exceptionTrace = new System.Diagnostics.StackTrace(exp, true);
                         string myerrors = "GetRGStats: An Error was trapped in Fabrikam Call Center Suite." + "\r\n" + exp.Source.ToString() + "\r\n" + exp.Source.ToString() + "\r\n";
-                        myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message.ToString() + "\r\n";
+                        myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message + "\r\n";
                         myerrors = myerrors + "Line: " + exceptionTrace.GetFrame(0).GetFileLineNumber();
                         myerrors = myerrors + "Column: " + exceptionTrace.GetFrame(0).GetFileColumnNumber();
                         MessageBox(myerrors);
@@ -985,7 +985,7 @@ public partial class Wallboard1 : System.Web.UI.Page
 
                 System.Diagnostics.StackTrace exceptionTrace = new System.Diagnostics.StackTrace(exp, true);
                 string myerrors = "GetRGStats: An Error was trapped in Fabrikam Call Center Suite." + "\r\n" + exp.Source.ToString() + "\r\n" + exp.Source.ToString() + "\r\n";
-                myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message.ToString() + "\r\n";
+                myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message + "\r\n";
                 myerrors = myerrors + "Line: " + exceptionTrace.GetFrame(0).GetFileLineNumber();
                 myerrors = myerrors + "Column: " + exceptionTrace.GetFrame(0).GetFileColumnNumber();
                 MessageBox(myerrors);
@@ -1076,10 +1076,10 @@ public partial class Wallboard1 : System.Web.UI.Page
 
                 while (reader.Read())
                 {
-                    rvalue = reader.GetString(0).ToString();
+                    rvalue = reader.GetString(0);
                 }
             }
-            catch(Exception exp) { Console.WriteLine("getQUri:" + exp.Message.ToString()); }
+            catch(Exception exp) { Console.WriteLine("getQUri:" + exp.Message); }
             finally
             {
                 conn.Close();
@@ -1113,10 +1113,10 @@ public partial class Wallboard1 : System.Web.UI.Page
 
                 while (reader.Read())
                 {
-                    rvalue = reader.GetString(0).ToString();
+                    rvalue = reader.GetString(0);
                 }
             }
-            catch (Exception exp) { Console.WriteLine("getQUri:" + exp.Message.ToString()); }
+            catch (Exception exp) { Console.WriteLine("getQUri:" + exp.Message); }
             finally
             {
                 conn.Close();
@@ -1158,7 +1158,7 @@ public partial class Wallboard1 : System.Web.UI.Page
 
                 while (reader.Read())
                 {
-                    if (reader.GetString(3).ToString() == QUri)
+                    if (reader.GetString(3) == QUri)
                     {
                         DateTime mydt = new DateTime(reader.GetInt32(0), reader.GetInt32(1), reader.GetInt32(2));
                         string myname = mydt.Month.ToString() + "/" + mydt.Day.ToString();
@@ -1172,7 +1172,7 @@ public partial class Wallboard1 : System.Web.UI.Page
             {
                 System.Diagnostics.StackTrace exceptionTrace = new System.Diagnostics.StackTrace(exp, true);
                 string myerrors = "GetWeeksCallsByDay: An Error was trapped in Fabrikam Call Center Suite." + "\r\n" + exp.Source.ToString() + "\r\n" + exp.Source.ToString() + "\r\n";
-                myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message.ToString() + "\r\n";
+                myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message + "\r\n";
                 myerrors = myerrors + "Line: " + exceptionTrace.GetFrame(0).GetFileLineNumber();
                 myerrors = myerrors + "Column: " + exceptionTrace.GetFrame(0).GetFileColumnNumber();
                 Console.WriteLine(myerrors);
@@ -1214,7 +1214,7 @@ public partial class Wallboard1 : System.Web.UI.Page
 
                 while (reader.Read())
                 {
-                    if (reader.GetString(4).ToString() == QUri)
+                    if (reader.GetString(4) == QUri)
                     {
                         try
                         {
@@ -1232,7 +1232,7 @@ public partial class Wallboard1 : System.Web.UI.Page
             {
                 System.Diagnostics.StackTrace exceptionTrace = new System.Diagnostics.StackTrace(exp, true);
                 string myerrors = "GetHourlyCallsToday: An Error was trapped in Fabrikam Call Center Suite." + "\r\n" + exp.Source.ToString() + "\r\n" + exp.Source.ToString() + "\r\n";
-                myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message.ToString() + "\r\n";
+                myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message + "\r\n";
                 myerrors = myerrors + "Line: " + exceptionTrace.GetFrame(0).GetFileLineNumber();
                 myerrors = myerrors + "Column: " + exceptionTrace.GetFrame(0).GetFileColumnNumber();
                 
@@ -1298,7 +1298,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                 
                 while (reader.Read())
                 {
-                    if (reader.GetString(4).ToString() == QUri)
+                    if (reader.GetString(4) == QUri)
                     {
                         DateTime mydt = new DateTime(reader.GetInt32(0), reader.GetInt32(1), reader.GetInt32(2));
                                                
@@ -1342,7 +1342,7 @@ public partial class Wallboard1 : System.Web.UI.Page
             {
                 System.Diagnostics.StackTrace exceptionTrace = new System.Diagnostics.StackTrace(exp, true);
                 string myerrors = "GetHourlyCallsToday: An Error was trapped in Fabrikam Call Center Suite." + "\r\n" + exp.Source.ToString() + "\r\n" + exp.Source.ToString() + "\r\n";
-                myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message.ToString() + "\r\n";
+                myerrors = myerrors + "" + exceptionTrace.GetFrame(0).GetMethod().Name + "\r\n" + exp.Message + "\r\n";
                 myerrors = myerrors + "Line: " + exceptionTrace.GetFrame(0).GetFileLineNumber();
                 myerrors = myerrors + "Column: " + exceptionTrace.GetFrame(0).GetFileColumnNumber();
             }
@@ -1395,20 +1395,20 @@ public partial class Wallboard1 : System.Web.UI.Page
                 {
                     try
                     {
-                        if (reader.GetString(1).ToString()=="1")
+                        if (reader.GetString(1)=="1")
                         {
-                            InQ.Add(reader.GetString(0).ToString());
+                            InQ.Add(reader.GetString(0));
                         }
                         else
                         {
-                            OutQ.Add(reader.GetString(0).ToString());
+                            OutQ.Add(reader.GetString(0));
                         }
                     }
                     catch { }
                 }
 
             }
-            catch (Exception exp) { Console.WriteLine("getQInOut:" + exp.Message.ToString()); }
+            catch (Exception exp) { Console.WriteLine("getQInOut:" + exp.Message); }
             finally
             {
                 conn.Close();
@@ -1525,7 +1525,7 @@ public partial class Wallboard1 : System.Web.UI.Page
     protected void comboGroups_SelectedIndexChanged(object sender, RadComboBoxSelectedIndexChangedEventArgs e)
     {
         Qname = comboGroups.SelectedItem.ToString();
-        QID = comboGroups.SelectedValue.ToString();
+        QID = comboGroups.SelectedValue;
         try
         {
             List<string> listsettings = new List<string>();
@@ -1580,7 +1580,7 @@ public partial class Wallboard1 : System.Web.UI.Page
     {
         try
         {
-            myInterval = comboInterval.SelectedValue.ToString();
+            myInterval = comboInterval.SelectedValue;
 
             if (myInterval == "Normal")
             {
