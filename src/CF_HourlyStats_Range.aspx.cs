@@ -335,13 +335,13 @@ public class CF_HourlyStats_Range : System.Web.UI.Page, System.Web.SessionState.
             {
                 try
                 {
-                    RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Int32.Parse(Convert.ToInt32(_confs.Count / 24).ToString());
-                    RadHtmlChart2.PlotArea.XAxis.LabelsAppearance.Step = Int32.Parse(Convert.ToInt32(_confs.Count / 24).ToString());
-                    RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Int32.Parse(Convert.ToInt32(_confs.Count / 24).ToString());
-                    RadHtmlChart4.PlotArea.XAxis.LabelsAppearance.Step = Int32.Parse(Convert.ToInt32(_confs.Count / 24).ToString());
-                    RadHtmlChart5.PlotArea.XAxis.LabelsAppearance.Step = Int32.Parse(Convert.ToInt32(_confs.Count / 24).ToString());
-                    RadHtmlChart6.PlotArea.XAxis.LabelsAppearance.Step = Int32.Parse(Convert.ToInt32(_confs.Count / 24).ToString());
-                    RadHtmlChart7.PlotArea.XAxis.LabelsAppearance.Step = Int32.Parse(Convert.ToInt32(_confs.Count / 24).ToString());
+                    RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _confs.Count / 24;
+                    RadHtmlChart2.PlotArea.XAxis.LabelsAppearance.Step = _confs.Count / 24;
+                    RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _confs.Count / 24;
+                    RadHtmlChart4.PlotArea.XAxis.LabelsAppearance.Step = _confs.Count / 24;
+                    RadHtmlChart5.PlotArea.XAxis.LabelsAppearance.Step = _confs.Count / 24;
+                    RadHtmlChart6.PlotArea.XAxis.LabelsAppearance.Step = _confs.Count / 24;
+                    RadHtmlChart7.PlotArea.XAxis.LabelsAppearance.Step = _confs.Count / 24;
                 }
                 catch { }
 

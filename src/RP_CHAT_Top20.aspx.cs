@@ -52,7 +52,7 @@ public partial class RP_CHAT_Top20 : System.Web.UI.Page
         }
     }
 
-    List<RP_CHAT_Top20.GraphClass> _chatsGraph = new List<RP_CHAT_Top20.GraphClass>();
+    List<GraphClass> _chatsGraph = new List<GraphClass>();
 
 
     protected void Page_Load(object sender, EventArgs e)
@@ -190,7 +190,7 @@ public partial class RP_CHAT_Top20 : System.Web.UI.Page
                 {
                     try
                     {
-                        _chatsGraph.Add(new RP_CHAT_Top20.GraphClass(Reader.GetString(1), Convert.ToDouble(Reader.GetInt32(2)),false));
+                        _chatsGraph.Add(new GraphClass(Reader.GetString(1), Convert.ToDouble(Reader.GetInt32(2)),false));
                     }
                     catch
                     {

@@ -63,7 +63,7 @@ public partial class RP_FailureSummary : System.Web.UI.Page, System.Web.SessionS
 
     private string inc = "Hourly";
 
-    private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.ToLocalTime().AddDays(-1).Hour, 0, 0);
+    private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.AddDays(-1).Hour, 0, 0);
     private DateTime enddate = DateTime.Now;
 
     protected DefaultProfile Profile
@@ -200,49 +200,49 @@ public partial class RP_FailureSummary : System.Web.UI.Page, System.Web.SessionS
 
                         try
                         {
-                            _ses.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(3).ToString()), false));
+                            _ses.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(3)), false));
                         }
                         catch { }
 
                         try
                         {
-                            _im.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(5).ToString()), false));
+                            _im.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(5)), false));
                         }
                         catch { }
 
                         try
                         {
-                            _audio.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(7).ToString()), false));
+                            _audio.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(7)), false));
                         }
                         catch { }
 
                         try
                         {
-                            _ap.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(9).ToString()), false));
+                            _ap.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(9)), false));
                         }
                         catch { }
 
                         try
                         {
-                            _conf.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(11).ToString()), false));
+                            _conf.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(11)), false));
                         }
                         catch { }
 
                         try
                         {
-                            _imconf.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(13).ToString()), false));
+                            _imconf.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(13)), false));
                         }
                         catch { }
 
                         try
                         {
-                            _avconf.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(15).ToString()), false));
+                            _avconf.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(15)), false));
                         }
                         catch { }
 
                         try
                         {
-                            _apconf.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(17).ToString()), false));
+                            _apconf.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt64(17)), false));
                         }
                         catch { }
                     }

@@ -28,7 +28,7 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
     private List<GraphClass> _apconf = new List<GraphClass>();
     private List<GraphClass> _audiodurconf = new List<GraphClass>();
     string inc = "Hourly";
-    DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.ToLocalTime().AddDays(-1).Hour, 0, 0);
+    DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.AddDays(-1).Hour, 0, 0);
     DateTime enddate = DateTime.Now;
 
     protected void Page_Load(object sender, EventArgs e)
@@ -161,14 +161,14 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart2.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart4.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart7.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart8.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart9.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart10.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart2.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart4.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart7.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart8.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart9.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart10.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
             }
             catch
             { }
@@ -219,7 +219,7 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
                         string Ldt = dt.ToString();
                         try
                         {
-                            _ses.Add(new GraphClass(Ldt, Convert.ToDouble( myrdr.GetInt64(3).ToString()), false));
+                            _ses.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(3)), false));
 
                         }
                         catch
@@ -227,21 +227,21 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
 
                         try
                         {
-                            _im.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(5).ToString()), false));
+                            _im.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(5)), false));
                         }
                         catch
                         { }
 
                         try
                         {
-                            _audio.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(7).ToString()), false));
+                            _audio.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(7)), false));
                         }
                         catch
                         { }
 
                         try
                         {
-                            _ap.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(9).ToString()), false));
+                            _ap.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(9)), false));
                         }
                         catch
                         { }
@@ -249,27 +249,27 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
 
                         try
                         {
-                            _conf.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(11).ToString()), false));
+                            _conf.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(11)), false));
                         }
                         catch
                         { }
                         try
                         {
-                            _imconf.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(13).ToString()), false));
-                        }
-                        catch
-                        { }
-
-                        try
-                        {
-                            _avconf.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(15).ToString()), false));
+                            _imconf.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(13)), false));
                         }
                         catch
                         { }
 
                         try
                         {
-                            _apconf.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(17).ToString()), false));
+                            _avconf.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(15)), false));
+                        }
+                        catch
+                        { }
+
+                        try
+                        {
+                            _apconf.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(17)), false));
                         }
                         catch
                         { }

@@ -31,7 +31,7 @@ public partial class RP_P2PFailureSummary_Range : System.Web.UI.Page
         String poolfqdn;
         String count;
 
-        public rClass(String sessioncnt, String failedcnt, String media, String errorcategory, String poolfqdn, String count) : base()
+        public rClass(String sessioncnt, String failedcnt, String media, String errorcategory, String poolfqdn, String count)
         {
             SessionCount = sessioncnt;
             FailedCount = failedcnt;

@@ -105,10 +105,10 @@ public partial class RP_QueueTop20_Range : System.Web.UI.Page
             minGrid = getCookieValue("BOCThresholds", "minorgrid");
             if (minGrid == "0")
             {
-                (this.RadHtmlChart1.PlotArea.XAxis.MinorGridLines).Visible = false;
-                (this.RadHtmlChart2.PlotArea.XAxis.MinorGridLines).Visible = false;
-                (this.RadHtmlChart1.PlotArea.YAxis.MinorGridLines).Visible = false;
-                (this.RadHtmlChart2.PlotArea.YAxis.MinorGridLines).Visible = false;
+                RadHtmlChart1.PlotArea.XAxis.MinorGridLines.Visible = false;
+                RadHtmlChart2.PlotArea.XAxis.MinorGridLines.Visible = false;
+                RadHtmlChart1.PlotArea.YAxis.MinorGridLines.Visible = false;
+                RadHtmlChart2.PlotArea.YAxis.MinorGridLines.Visible = false;
             }
         }
         catch { }

@@ -28,7 +28,7 @@ public partial class RP_RGSUsage_Trend : System.Web.UI.Page
     private List<GraphClass> _stc = new List<GraphClass>();
     private List<GraphClass> _ftc = new List<GraphClass>();
     private string inc = "Hourly";
-    private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.ToLocalTime().AddDays(-1).Hour, 0, 0);
+    private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.AddDays(-1).Hour, 0, 0);
     private DateTime enddate = DateTime.Now;
 
     public class GraphClass
@@ -160,31 +160,31 @@ public partial class RP_RGSUsage_Trend : System.Web.UI.Page
                         try { ad = reader.GetDateTime(0).ToLocalTime().ToString(); }
                         catch { }
 
-                        try { _soc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(1).ToString()), false)); }
+                        try { _soc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(1)), false)); }
                         catch { }
 
-                        try { _foc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(2).ToString()), false)); }
+                        try { _foc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(2)), false)); }
                         catch { }
 
-                        try { _sac.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(3).ToString()), false)); }
+                        try { _sac.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(3)), false)); }
                         catch { }
 
-                        try { _fac.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(4).ToString()), false)); }
+                        try { _fac.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(4)), false)); }
                         catch { }
 
-                        try { _slc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(5).ToString()), false)); }
+                        try { _slc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(5)), false)); }
                         catch { }
 
-                        try { _flc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(6).ToString()), false)); }
+                        try { _flc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(6)), false)); }
                         catch { }
 
-                        try { _avgdur.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt64(7).ToString()), false)); }
+                        try { _avgdur.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt64(7)), false)); }
                         catch { _avgdur.Add(new GraphClass(ad, 0, false)); }
 
-                        try { _stc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(8).ToString()), false)); }
+                        try { _stc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(8)), false)); }
                         catch { }
 
-                        try { _ftc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(9).ToString()), false)); }
+                        try { _ftc.Add(new GraphClass(ad, Convert.ToDouble(reader.GetInt32(9)), false)); }
                         catch { }
                     }
                     catch { }

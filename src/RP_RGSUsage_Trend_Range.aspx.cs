@@ -24,7 +24,7 @@ namespace dravinia {
         private List<GraphClass> _stc = new List<GraphClass>();
         private List<GraphClass> _ftc = new List<GraphClass>();
         private string inc = "Hourly";
-        private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.ToLocalTime().AddDays(-1).Hour, 0, 0);
+        private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.AddDays(-1).Hour, 0, 0);
         private DateTime enddate = DateTime.Now;
 
         protected void Page_Load(object sender, EventArgs e) {
@@ -84,7 +84,7 @@ namespace dravinia {
             if (_soc.Count > 24) {
                 try {
                     foreach (RadHtmlChart chart in charts) {
-                        chart.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_soc.Count / 24);
+                        chart.PlotArea.XAxis.LabelsAppearance.Step = _soc.Count / 24;
                     }
                 } catch {
                 }
@@ -122,7 +122,7 @@ namespace dravinia {
                                 AddPoint(_slc, label, () => reader.GetInt32(5));
                                 AddPoint(_flc, label, () => reader.GetInt32(6));
                                 try {
-                                    _avgdur.Add(new GraphClass(label, Convert.ToDouble(reader.GetInt64(7).ToString()), false));
+                                    _avgdur.Add(new GraphClass(label, Convert.ToDouble(reader.GetInt64(7)), false));
                                 } catch {
                                     _avgdur.Add(new GraphClass(label, 0, false));
                                 }
@@ -141,7 +141,7 @@ namespace dravinia {
 
         private static void AddPoint(List<GraphClass> list, string label, Func<int> read) {
             try {
-                list.Add(new GraphClass(label, Convert.ToDouble(read().ToString()), false));
+                list.Add(new GraphClass(label, Convert.ToDouble(read()), false));
             } catch {
             }
         }

@@ -149,8 +149,7 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
         try
         {
             TimeSpan localZone = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-            TimeSpan zone = TimeSpan.Parse(localZone.ToString());
-            double hourOffset = -zone.TotalHours;
+            double hourOffset = -localZone.TotalHours;
             startdate = startdate.AddHours(hourOffset);
             enddate = enddate.AddHours(hourOffset);
         }

@@ -78,7 +78,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
         {
             try
             {
-            RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 3);
+            RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 3;
             }catch{}
         }
 
@@ -86,7 +86,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
         {
             try
             {
-            RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 3);
+            RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 3;
              }catch{}
 
         }
@@ -95,7 +95,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
         {
             try
             {
-            RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 12);
+            RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 12;
              }catch{}
 
         }
@@ -104,7 +104,7 @@ public partial class RP_RatingByURI : System.Web.UI.Page
         {
             try
             {
-            RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 12);
+            RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 12;
              }catch{}
 
         }

@@ -131,7 +131,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 3);
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 3;
             }
             catch
             {
@@ -142,7 +142,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 3);
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 3;
             }
             catch
             {
@@ -153,7 +153,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 12);
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 12;
             }
             catch
             {
@@ -164,7 +164,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 12);
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 12;
             }
             catch
             {

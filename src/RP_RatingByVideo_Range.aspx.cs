@@ -126,7 +126,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 3);
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 3;
             }
             catch
             { }
@@ -135,7 +135,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 3);
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 3;
             }
             catch
             { }
@@ -144,7 +144,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 6);
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 6;
             }
             catch
             { }
@@ -153,7 +153,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 6);
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 6;
             }
             catch
             { }
@@ -162,7 +162,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 12);
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 12;
             }
             catch
             { }
@@ -171,7 +171,7 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 12);
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 12;
             }
             catch
             { }

@@ -54,7 +54,7 @@ public partial class RP_RegistrationSummary : System.Web.UI.Page, System.Web.Ses
 
     private string inc = "Hourly";
 
-    private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.ToLocalTime().AddDays(-1).Hour, 0, 0);
+    private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.AddDays(-1).Hour, 0, 0);
     private DateTime enddate = DateTime.Now;
 
     protected DefaultProfile Profile
@@ -157,22 +157,22 @@ public partial class RP_RegistrationSummary : System.Web.UI.Page, System.Web.Ses
 
                             try
                             {
-                                _total.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt32(1).ToString()), false));
+                                _total.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt32(1)), false));
                             }
                             catch { }
                             try
                             {
-                                _users.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt32(2).ToString()), false));
+                                _users.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt32(2)), false));
                             }
                             catch { }
                             try
                             {
-                                _internal.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt32(3).ToString()), false));
+                                _internal.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt32(3)), false));
                             }
                             catch { }
                             try
                             {
-                                _external.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt32(4).ToString()), false));
+                                _external.Add(new GraphClass(item, Convert.ToDouble(myReader.GetInt32(4)), false));
                             }
                             catch { }
                         }
@@ -249,7 +249,7 @@ public partial class RP_RegistrationSummary : System.Web.UI.Page, System.Web.Ses
                 {
                     while (myReader.Read())
                     {
-                        RadComboBox1.Items.Add(new RadComboBoxItem((string)myReader.GetString(0), (string)myReader.GetString(0)));
+                        RadComboBox1.Items.Add(new RadComboBoxItem(myReader.GetString(0), myReader.GetString(0)));
                     }
                 }
 

@@ -52,7 +52,7 @@ public partial class RP_RegistrationSummary_Range : System.Web.UI.Page
     private List<GraphClass> _internal = new List<GraphClass>();
     private List<GraphClass> _external = new List<GraphClass>();
     private String inc = "Hourly";
-    DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.ToLocalTime().AddDays(-1).Hour, 0, 0);
+    DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.AddDays(-1).Hour, 0, 0);
     DateTime enddate = DateTime.Now;
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -136,10 +136,10 @@ public partial class RP_RegistrationSummary_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_users.Count/24);
-                RadHtmlChart2.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_users.Count / 24);
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_users.Count / 24);
-                RadHtmlChart4.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_users.Count / 24);
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _users.Count/24;
+                RadHtmlChart2.PlotArea.XAxis.LabelsAppearance.Step = _users.Count / 24;
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _users.Count / 24;
+                RadHtmlChart4.PlotArea.XAxis.LabelsAppearance.Step = _users.Count / 24;
             }
             catch { }
         }
@@ -198,22 +198,22 @@ public partial class RP_RegistrationSummary_Range : System.Web.UI.Page
 
                         try
                         {
-                            _total.Add(new GraphClass(locat, Convert.ToDouble(reader.GetInt32(1).ToString()), false));
+                            _total.Add(new GraphClass(locat, Convert.ToDouble(reader.GetInt32(1)), false));
                         }
                         catch { }
                         try
                         {
-                            _users.Add(new GraphClass(locat, Convert.ToDouble(reader.GetInt32(2).ToString()), false));
+                            _users.Add(new GraphClass(locat, Convert.ToDouble(reader.GetInt32(2)), false));
                         }
                         catch { }
                         try
                         {
-                            _internal.Add(new GraphClass(locat, Convert.ToDouble(reader.GetInt32(3).ToString()), false));
+                            _internal.Add(new GraphClass(locat, Convert.ToDouble(reader.GetInt32(3)), false));
                         }
                         catch { }
                         try
                         {
-                            _external.Add(new GraphClass(locat, Convert.ToDouble(reader.GetInt32(4).ToString()), false));
+                            _external.Add(new GraphClass(locat, Convert.ToDouble(reader.GetInt32(4)), false));
                         }
                         catch { }
 

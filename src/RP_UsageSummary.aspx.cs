@@ -64,7 +64,7 @@ public class RP_UsageSummary : System.Web.UI.Page
     private List<GraphClass> _apconf = new List<GraphClass>();
     private List<GraphClass> _audiodurconf = new List<GraphClass>();
     private string inc = "Hourly";
-    private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.ToLocalTime().AddDays(-1).Hour, 0, 0);
+    private DateTime startdate = new DateTime(DateTime.Now.AddDays(-1).Year, DateTime.Now.AddDays(-1).Month, DateTime.Now.AddDays(-1).Day, DateTime.Now.AddDays(-1).Hour, 0, 0);
     private DateTime enddate = DateTime.Now;
 
     public class GraphClass
@@ -228,69 +228,69 @@ public class RP_UsageSummary : System.Web.UI.Page
 
                     try
                     {
-                        _ses.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(2).ToString()), false));
+                        _ses.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(2)), false));
                     }
                     catch { }
 
                     try
                     {
-                        _im.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(3).ToString()), false));
+                        _im.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(3)), false));
                     }
                     catch { }
 
                     try
                     {
-                        _audio.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(4).ToString()), false));
+                        _audio.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(4)), false));
                     }
                     catch { }
 
                     try
                     {
-                        _ap.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(5).ToString()), false));
+                        _ap.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(5)), false));
                     }
                     catch { }
 
                     try
                     {
-                        _video.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(6).ToString()), false));
-                    }
-                    catch { }
-
-
-                    try
-                    {
-                        _audiodur.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(7).ToString()), false));
+                        _video.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(6)), false));
                     }
                     catch { }
 
 
                     try
                     {
-                        _conf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(9).ToString()), false));
+                        _audiodur.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(7)), false));
+                    }
+                    catch { }
+
+
+                    try
+                    {
+                        _conf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(9)), false));
                     }
                     catch { }
 
                     try
                     {
-                        _imconf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(10).ToString()), false));
+                        _imconf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(10)), false));
                     }
                     catch { }
 
                     try
                     {
-                        _avconf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(11).ToString()), false));
+                        _avconf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(11)), false));
                     }
                     catch { }
 
                     try
                     {
-                        _apconf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(12).ToString()), false));
+                        _apconf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(12)), false));
                     }
                     catch { }
 
                     try
                     {
-                        _audiodurconf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(14).ToString()), false));
+                        _audiodurconf.Add(new GraphClass(n, Convert.ToDouble(dr.GetInt64(14)), false));
                     }
                     catch { }
                 }

@@ -239,17 +239,17 @@ public class RP_UsageSummary_Range : System.Web.UI.Page
         {
             try
             {
-                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart2.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart4.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart5.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart6.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart7.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart8.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart9.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart10.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
-                RadHtmlChart11.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_im.Count / 24);
+                RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart2.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart4.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart5.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart6.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart7.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart8.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart9.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart10.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
+                RadHtmlChart11.PlotArea.XAxis.LabelsAppearance.Step = _im.Count / 24;
             }
             catch { }
  
@@ -315,80 +315,80 @@ public class RP_UsageSummary_Range : System.Web.UI.Page
                         string nm = localdt.ToString();
                         try
                         {
-                            _ses.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(2).ToString()), false));
+                            _ses.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(2)), false));
                         }
                         catch
                         {
                         }
                         try
                         {
-                            _im.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(3).ToString()), false));
+                            _im.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(3)), false));
                         }
                         catch
                         {
                         }
                         try
                         {
-                            _audio.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(4).ToString()), false));
+                            _audio.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(4)), false));
                         }
                         catch
                         {
                         }
                         try
                         {
-                            _ap.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(5).ToString()), false));
+                            _ap.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(5)), false));
                         }
                         catch
                         {
                         }
                         try
                         {
-                            _video.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(6).ToString()), false));
+                            _video.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(6)), false));
                         }
                         catch
                         {
                         }
                         try
                         {
-                            _audiodur.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(7).ToString()), false));
-                        }
-                        catch
-                        {
-                        }
-
-
-                        try
-                        {
-                            _conf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(9).ToString()), false));
-                        }
-                        catch
-                        {
-                        }
-                        try
-                        {
-                            _imconf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(10).ToString()), false));
-                        }
-                        catch
-                        {
-                        }
-                        try
-                        {
-                            _avconf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(11).ToString()), false));
+                            _audiodur.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(7)), false));
                         }
                         catch
                         {
                         }
 
+
                         try
                         {
-                            _apconf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(12).ToString()), false));
+                            _conf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(9)), false));
                         }
                         catch
                         {
                         }
                         try
                         {
-                            _audiodurconf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(14).ToString()), false));
+                            _imconf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(10)), false));
+                        }
+                        catch
+                        {
+                        }
+                        try
+                        {
+                            _avconf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(11)), false));
+                        }
+                        catch
+                        {
+                        }
+
+                        try
+                        {
+                            _apconf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(12)), false));
+                        }
+                        catch
+                        {
+                        }
+                        try
+                        {
+                            _audiodurconf.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(14)), false));
                         }
                         catch
                         {

@@ -64,17 +64,17 @@ public partial class RP_RatingByURI_Range : System.Web.UI.Page
         getRatingMonthly();
         getRatingIssue();
         if (_GraphTime.Count > 6)
-            try { RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 3); } catch { }
+            try { RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 3; } catch { }
         if (_GraphMonth.Count > 6)
-            try { RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 3); } catch { }
+            try { RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 3; } catch { }
         if (_GraphTime.Count > 12)
-            try { RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 6); } catch { }
+            try { RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 6; } catch { }
         if (_GraphMonth.Count > 12)
-            try { RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 6); } catch { }
+            try { RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 6; } catch { }
         if (_GraphTime.Count > 24)
-            try { RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphTime.Count / 12); } catch { }
+            try { RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.Step = _GraphTime.Count / 12; } catch { }
         if (_GraphMonth.Count > 24)
-            try { RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = Convert.ToInt32(_GraphMonth.Count / 12); } catch { }
+            try { RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.Step = _GraphMonth.Count / 12; } catch { }
 
         RadHtmlChart1.PlotArea.XAxis.LabelsAppearance.RotationAngle = 0;
         RadHtmlChart3.PlotArea.XAxis.LabelsAppearance.RotationAngle = 0;

@@ -1306,31 +1306,31 @@ public partial class Wallboard1 : System.Web.UI.Page
                         {
                             if (mydt.DayOfWeek == DayOfWeek.Monday)
                             {
-                                r1.SeriesItems.Add(new CategorySeriesItem(new Nullable<decimal>(((decimal)reader.GetInt32(5)))));
+                                r1.SeriesItems.Add(new CategorySeriesItem((decimal)reader.GetInt32(5)));
                             }
                             if (mydt.DayOfWeek == DayOfWeek.Tuesday)
                             {
-                                r2.SeriesItems.Add(new CategorySeriesItem(new Nullable<decimal>(((decimal)reader.GetInt32(5)))));
+                                r2.SeriesItems.Add(new CategorySeriesItem((decimal)reader.GetInt32(5)));
                             }
                             if (mydt.DayOfWeek == DayOfWeek.Wednesday)
                             {
-                                r3.SeriesItems.Add(new CategorySeriesItem(new Nullable<decimal>(((decimal)reader.GetInt32(5)))));
+                                r3.SeriesItems.Add(new CategorySeriesItem((decimal)reader.GetInt32(5)));
                             }
                             if (mydt.DayOfWeek == DayOfWeek.Thursday)
                             {
-                                r4.SeriesItems.Add(new CategorySeriesItem(new Nullable<decimal>(((decimal)reader.GetInt32(5)))));
+                                r4.SeriesItems.Add(new CategorySeriesItem((decimal)reader.GetInt32(5)));
                             }
                             if (mydt.DayOfWeek == DayOfWeek.Friday)
                             {
-                                r5.SeriesItems.Add(new CategorySeriesItem(new Nullable<decimal>(((decimal)reader.GetInt32(5)))));
+                                r5.SeriesItems.Add(new CategorySeriesItem((decimal)reader.GetInt32(5)));
                             }
                             if (mydt.DayOfWeek == DayOfWeek.Saturday)
                             {
-                                r6.SeriesItems.Add(new CategorySeriesItem(new Nullable<decimal>(((decimal)reader.GetInt32(5)))));
+                                r6.SeriesItems.Add(new CategorySeriesItem((decimal)reader.GetInt32(5)));
                             }
                             if (mydt.DayOfWeek == DayOfWeek.Sunday)
                             {
-                                r7.SeriesItems.Add(new CategorySeriesItem(new Nullable<decimal>(((decimal)reader.GetInt32(5)))));
+                                r7.SeriesItems.Add(new CategorySeriesItem((decimal)reader.GetInt32(5)));
                             }
                         }
                     }

@@ -30,14 +30,13 @@ namespace SkinManager
     {
       Label literal = (Label)sender;
       Telerik.Web.UI.RadComboBoxItem item = (Telerik.Web.UI.RadComboBoxItem)literal.BindingContainer;
-      Label labelControl = (Label)literal;
       string itemText = (string)DataBinder.Eval(item, "Text");
       string relativeImagePath = string.Format("Telerik.Web.UI.Skins.{0}.{1}.{0}.gif",
                itemText,
                _controlName);
       string url = item.Page.ClientScript.GetWebResourceUrl(typeof (Telerik.Web.UI.RadWebControl), relativeImagePath);
-      labelControl.Style["background-image"] = "url('" + url + "')";
-      labelControl.Text = itemText + " " + _controlName;
+      literal.Style["background-image"] = "url('" + url + "')";
+      literal.Text = itemText + " " + _controlName;
     }
 
 
