@@ -77,13 +77,13 @@ public partial class RP_QueueTop20 : System.Web.UI.Page
     private List<string> UsersUri = new List<string>();
 
 
-    protected new System.Web.Profile.DefaultProfile Profile
+    protected System.Web.Profile.DefaultProfile Profile
     {
         get { return (System.Web.Profile.DefaultProfile)this.Context.Profile; }
     }
 
 
-    protected new HttpApplication ApplicationInstance
+    protected HttpApplication ApplicationInstance
     {
         get { return this.Context.ApplicationInstance; }
     }

@@ -167,14 +167,14 @@ public partial class Wallboard1 : System.Web.UI.Page
         }
     }
 
-    protected new System.Web.Profile.DefaultProfile Profile
+    protected System.Web.Profile.DefaultProfile Profile
     {
         get
         {
             return (System.Web.Profile.DefaultProfile)this.Context.Profile;
         }
     }
-    protected new System.Web.HttpApplication ApplicationInstance
+    protected System.Web.HttpApplication ApplicationInstance
     {
         get
         {
