@@ -297,8 +297,7 @@ public class CF_HourlyStats_Range : System.Web.UI.Page, System.Web.SessionState.
                     }
                     catch { col7 = 0; }
 
-                    DateTime d = rdr.GetDateTime(0);
-                    string name = d.ToString();
+                    string name = rdr.GetDateTime(0).ToString();
 
                     _confs.Add(new GraphClass(name, col1, false));
                     _avconf.Add(new GraphClass(name, col2, false));

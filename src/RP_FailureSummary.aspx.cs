@@ -195,8 +195,7 @@ public partial class RP_FailureSummary : System.Web.UI.Page, System.Web.SessionS
                 {
                     while (myReader.Read())
                     {
-                        DateTime dt = st.ToLocalTime();
-                        string item = dt.ToString();
+                        string item = st.ToLocalTime().ToString();
 
                         try
                         {

@@ -215,8 +215,7 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
                 {
                     while (myrdr.Read())
                     {
-                        DateTime dt = st.ToLocalTime();
-                        string Ldt = dt.ToString();
+                        string Ldt = st.ToLocalTime().ToString();
                         try
                         {
                             _ses.Add(new GraphClass(Ldt, Convert.ToDouble(myrdr.GetInt64(3)), false));

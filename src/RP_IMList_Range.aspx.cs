@@ -253,8 +253,7 @@ public partial class RP_IMList_Range : System.Web.UI.Page
 
         RadEditor re = new RadEditor();
         re.Content = htmlText;
-        string plainText = re.Text;
-        return plainText;
+        return re.Text;
     }
 
     private string RemoveHTML(string in_HTML)

@@ -154,8 +154,7 @@ public partial class RP_RGSUsage_Trend : System.Web.UI.Page
                 {
                     try
                     {
-                        DateTime dt = DateTime.Now;
-                        string ad = dt.ToString();
+                        string ad = DateTime.Now.ToString();
                         try { ad = reader.GetDateTime(0).ToLocalTime().ToString(); }
                         catch { }
 

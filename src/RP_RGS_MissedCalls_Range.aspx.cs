@@ -259,9 +259,8 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
                 mp.Key = "YOUR_BING_MAPS_KEY";
                 RadMap1.LayersCollection.Add(mp);
 
-                IEnumerable<RGSMissedCalls> enumerableData = _callingLogs.AsEnumerable();
                 var options = new ParallelOptions { MaxDegreeOfParallelism = 12 };
-                Parallel.ForEach(enumerableData, options, r =>
+                Parallel.ForEach(_callingLogs, options, r =>
                 {
                     try
                     {

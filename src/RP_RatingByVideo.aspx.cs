@@ -214,7 +214,7 @@ public partial class RP_RatingByVideo : System.Web.UI.Page
         }
         catch
         {
-            return returnValue = "";
+            return "";
         }
     }
     private void getUsers()

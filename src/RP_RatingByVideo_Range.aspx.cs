@@ -101,12 +101,10 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
         { }
         if (!Page.IsPostBack)
         {
-            DateTime start = DateTime.Now;
-            DateTime s1 = start.AddDays(-6);
-            DateTime end = DateTime.Now;
-            DateTime e1 = end.AddDays(1);
-            RadDatePicker1.SelectedDate = new DateTime(s1.Year, s1.Month, s1.Day);
-            RadDatePicker2.SelectedDate = new DateTime(e1.Year, e1.Month, e1.Day);
+            DateTime start = DateTime.Now.AddDays(-6);
+            DateTime end = DateTime.Now.AddDays(1);
+            RadDatePicker1.SelectedDate = new DateTime(start.Year, start.Month, start.Day);
+            RadDatePicker2.SelectedDate = new DateTime(end.Year, end.Month, end.Day);
         }
         RadHtmlChart2.DataSource = _GraphRating;
         RadHtmlChart1.DataSource = _GraphTime;

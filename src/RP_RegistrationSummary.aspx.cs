@@ -146,8 +146,7 @@ public partial class RP_RegistrationSummary : System.Web.UI.Page, System.Web.Ses
                     {
                         try
                         {
-                            DateTime dt = DateTime.Now;
-                            string item = dt.ToString();
+                            string item = DateTime.Now.ToString();
 
                             try
                             {

@@ -187,8 +187,7 @@ public partial class RP_RegistrationSummary_Range : System.Web.UI.Page
                 {
                     try
                     {
-                        DateTime localval = DateTime.Now;
-                        String locat = localval.ToString();
+                        String locat = DateTime.Now.ToString();
                         try
                         {
                             locat = reader.GetDateTime(0).ToLocalTime().ToString();

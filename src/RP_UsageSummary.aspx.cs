@@ -223,8 +223,7 @@ public class RP_UsageSummary : System.Web.UI.Page
             {
                 while (dr.Read())
                 {
-                    DateTime t = st.ToLocalTime();
-                    string n = t.ToString();
+                    string n = st.ToLocalTime().ToString();
 
                     try
                     {

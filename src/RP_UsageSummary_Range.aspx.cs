@@ -311,8 +311,7 @@ public class RP_UsageSummary_Range : System.Web.UI.Page
                 {
                     while (reader.Read())
                     {
-                        DateTime localdt = st.ToLocalTime();
-                        string nm = localdt.ToString();
+                        string nm = st.ToLocalTime().ToString();
                         try
                         {
                             _ses.Add(new GraphClass(nm, Convert.ToDouble(reader.GetInt64(2)), false));

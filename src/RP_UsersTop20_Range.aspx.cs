@@ -177,8 +177,7 @@ public partial class RP_UsersTop20_Range : Page
 		string r = "";
 		try
 		{
-			string cookieName = cookiename;
-			HttpCookie myCookie = Request.Cookies[cookieName];
+			HttpCookie myCookie = Request.Cookies[cookiename];
 
 			if (myCookie != null)
 			{

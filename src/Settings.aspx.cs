@@ -514,8 +514,7 @@ public class Settings : System.Web.UI.Page
             builder.ConnectTimeout = 7;
             builder.UserID = user ?? "";
             builder.Password = pw ?? "";
-            String c = builder.ConnectionString;
-            SqlConnection cnND = new SqlConnection(c);
+            SqlConnection cnND = new SqlConnection(builder.ConnectionString);
             try
             {
                 cnND.Open();
@@ -676,8 +675,7 @@ public class Settings : System.Web.UI.Page
             builder.ConnectTimeout = 7;
             builder.UserID = user ?? "";
             builder.Password = pw ?? "";
-            String c = builder.ConnectionString;
-            SqlConnection cnND = new SqlConnection(c);
+            SqlConnection cnND = new SqlConnection(builder.ConnectionString);
             try
             {
                 cnND.Open();

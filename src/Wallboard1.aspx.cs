@@ -1218,8 +1218,7 @@ public partial class Wallboard1 : System.Web.UI.Page
                     {
                         try
                         {
-                            int myint = reader.GetInt32(3);
-                            string myname = myint.ToString();
+                            string myname = reader.GetInt32(3).ToString();
                             _hourlyCallGraph.Add(new GraphClass(myname, Convert.ToDouble(reader.GetInt32(5)), false));
                         }
                         catch { }
@@ -1435,11 +1434,9 @@ public partial class Wallboard1 : System.Web.UI.Page
     {
         try
         {
-            IEnumerable<RGSMissedCalls> query = _all.AsEnumerable();
-
             var options = new System.Threading.Tasks.ParallelOptions() { MaxDegreeOfParallelism = 12 };
             
-            System.Threading.Tasks.Parallel.ForEach(query, options, r =>
+            System.Threading.Tasks.Parallel.ForEach(_all, options, r =>
             {
                 try
                 {
