@@ -219,7 +219,7 @@ public partial class CF_HourlyStats : System.Web.UI.Page
                     while (dr.Read())
                     {
                         double total = 0;
-                        double validconf = 0;
+                        double avconf = 0;
                         double im = 0;
                         double conf = 0;
                         double confusers = 0;
@@ -235,11 +235,11 @@ public partial class CF_HourlyStats : System.Web.UI.Page
                         }
                         try
                         {
-                            validconf = Convert.ToDouble(dr.GetInt32(2));
+                            avconf = Convert.ToDouble(dr.GetInt32(2));
                         }
                         catch
                         {
-                            validconf = 0;
+                            avconf = 0;
                         }
                         try
                         {
@@ -284,7 +284,7 @@ public partial class CF_HourlyStats : System.Web.UI.Page
 
                         string stime = dr.GetDateTime(0).ToString();
                         _confs.Add(new GraphClass(stime, total, false));
-                        _avconf.Add(new GraphClass(stime, validconf, false));
+                        _avconf.Add(new GraphClass(stime, avconf, false));
                         _confmsg.Add(new GraphClass(stime, im, false));
                         _confmin.Add(new GraphClass(stime, conf, false));
                         _confusermin.Add(new GraphClass(stime, confusers, false));

@@ -95,10 +95,10 @@ public partial class Default2 : System.Web.UI.Page, System.Web.SessionState.IReq
         string temp = "";
         try
         {
-            HttpCookie license = Request.Cookies[cookiename];
-            if (license != null)
+            HttpCookie cookie = Request.Cookies[cookiename];
+            if (cookie != null)
             {
-                temp = StringCipher.Decrypt(license[val], "CookieKeyPlaceholder");
+                temp = StringCipher.Decrypt(cookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

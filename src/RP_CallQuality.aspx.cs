@@ -166,11 +166,11 @@ public partial class RP_CallQuality : System.Web.UI.Page
 
                 if (good + bad > 0) {
                     try {
-                        int y = (int)(100 * good / (good + bad));
-                        int n = 100 - y;
+                        int highpcg = (int)(100 * good / (good + bad));
+                        int lowpcg = 100 - highpcg;
 
-                        Label10.Text = y.ToString() + "%";
-                        Label12.Text = n.ToString() + "%";
+                        Label10.Text = highpcg.ToString() + "%";
+                        Label12.Text = lowpcg.ToString() + "%";
 
                         List<GraphClass> _doGraph = new List<GraphClass>();
                         _doGraph.Add(new GraphClass("Good", good, false));

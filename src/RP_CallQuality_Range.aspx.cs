@@ -292,8 +292,8 @@ public partial class RP_CallQuality_Range : System.Web.UI.Page
                             int highpcg = (int)(100 * good / (good + bad));
                             int lowpcg = 100 - highpcg;
 
-                            Label10.Text = (highpcg).ToString() + "%";
-                            Label12.Text = (lowpcg).ToString() + "%";
+                            Label10.Text = highpcg.ToString() + "%";
+                            Label12.Text = lowpcg.ToString() + "%";
                             List<GraphClass> _chatsGraph2 = new List<GraphClass>();
                             _chatsGraph2.Add(new GraphClass("Good", good, false));
                             _chatsGraph2.Add(new GraphClass("Bad", bad, true));

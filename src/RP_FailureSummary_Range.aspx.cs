@@ -317,10 +317,10 @@ public partial class RP_FailureSummary_Range : System.Web.UI.Page, System.Web.Se
         string temp = "";
         try
         {
-            HttpCookie license = Request.Cookies[cookiename];
-            if (license != null)
+            HttpCookie cookie = Request.Cookies[cookiename];
+            if (cookie != null)
             {
-                temp = StringCipher.Decrypt(license[val], "CookieKeyPlaceholder");
+                temp = StringCipher.Decrypt(cookie[val], "CookieKeyPlaceholder");
             }
         }
         catch

@@ -157,8 +157,8 @@ public partial class RP_P2PFailureSummary_Range : System.Web.UI.Page
 
         try
         {
-            TimeSpan z0 = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-            Double offSet = -z0.TotalHours;
+            TimeSpan span = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+            Double offSet = -span.TotalHours;
 
             startdate = startdate.AddHours(offSet);
             enddate = enddate.AddHours(offSet);

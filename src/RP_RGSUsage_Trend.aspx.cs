@@ -217,7 +217,7 @@ public partial class RP_RGSUsage_Trend : System.Web.UI.Page
     }
     private string makeDBConnString(string cookieName, string dbname)
     {
-        string pvd = "";
+        string conn = "";
         try
         {
             SqlConnectionStringBuilder csb = new SqlConnectionStringBuilder();
@@ -226,27 +226,27 @@ public partial class RP_RGSUsage_Trend : System.Web.UI.Page
             csb.ConnectTimeout = 7;
             csb.UserID = getCookieValue(cookieName, "user");
             csb.Password = getCookieValue(cookieName, "password");
-            pvd = csb.ConnectionString;
+            conn = csb.ConnectionString;
         }
         catch { }
-        return pvd;
+        return conn;
     }
     private string getCookieValue(string cookiename, string val)
     {
-        string userid = "";
+        string value = "";
         try
         {
             HttpCookie myCookie = Request.Cookies[cookiename];
             if (myCookie != null)
             {
-                userid = DR.StringCipher.Decrypt(myCookie.Values[val], "CookieKeyPlaceholder");
+                value = DR.StringCipher.Decrypt(myCookie.Values[val], "CookieKeyPlaceholder");
             }
         }
         catch
         {
-            userid = "";
+            value = "";
         }
-        return userid;
+        return value;
 
     }
 }

@@ -268,8 +268,8 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
                         {
                             try
                             {
-                                string XMLCallResult = Dlib.GetPageContent("https://geo-lookup.example/lookup/GetGEOFromNum.aspx?phone=" + r.Caller.TrimStart('+'));
-                                string[] resultLocation = XMLCallResult.Split('\n');
+                                string coordcity = Dlib.GetPageContent("https://geo-lookup.example/lookup/GetGEOFromNum.aspx?phone=" + r.Caller.TrimStart('+'));
+                                string[] resultLocation = coordcity.Split('\n');
                                 string[] location = resultLocation[0].Split(',');
                                 string xycoords = location[0] + "," + resultLocation[0].Split(',')[1];
                                 string titlehover = "<strong>" + HttpUtility.HtmlEncode(getUserName("sip:" + r.Agent)) + "</strong><br/>" + HttpUtility.HtmlEncode(r.Caller) + "<br/>" + HttpUtility.HtmlEncode(resultLocation[0].Split(',')[2].Replace("  "," ,")) + " (Answered)<br/>" + r.CallTime + "<br/>" + HttpUtility.HtmlEncode(r.Workflow);
@@ -289,8 +289,8 @@ public partial class RP_RGS_MissedCalls_Range : System.Web.UI.Page, System.Web.S
                         {
                             try
                             {
-                                string XMLCallResult = Dlib.GetPageContent("https://geo-lookup.example/lookup/GetGEOFromNum.aspx?phone=" + r.Caller.TrimStart('+'));
-                                string[] resultLocation = XMLCallResult.Split('\n');
+                                string coordcity = Dlib.GetPageContent("https://geo-lookup.example/lookup/GetGEOFromNum.aspx?phone=" + r.Caller.TrimStart('+'));
+                                string[] resultLocation = coordcity.Split('\n');
                                 string[] location = resultLocation[0].Split(',');
                                 string xycoords = location[0] + "," + resultLocation[0].Split(',')[1];
                                 string titlehover = "<strong>" + HttpUtility.HtmlEncode(r.Agent) + "</strong><br/>" + HttpUtility.HtmlEncode(r.Caller) + "<br/>" + HttpUtility.HtmlEncode(resultLocation[0].Split(',')[2].Replace("  ", " ,")) + " (Missed)<br/>" + r.CallTime + "<br/>" + HttpUtility.HtmlEncode(r.Workflow);

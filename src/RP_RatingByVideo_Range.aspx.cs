@@ -81,11 +81,11 @@ public partial class RP_RatingByVideo_Range : System.Web.UI.Page
             RGConfigString = makeDBConnString("BOCRGSSettings", "mgc");
             CDRString = makeDBConnString("BOCCDRSettings", "lcsCDR");
             QOEString = makeDBConnString("BOCCDRSettings", "QoEMetrics");
-            string boolean = "0";
+            string minorGrid = "0";
 
-            boolean = getCookieValue("BOCThresholds", "minorgrid");
+            minorGrid = getCookieValue("BOCThresholds", "minorgrid");
 
-            if (boolean == "0")
+            if (minorGrid == "0")
             {
                 RadHtmlChart1.PlotArea.XAxis.MinorGridLines.Visible = false;
                 RadHtmlChart2.PlotArea.XAxis.MinorGridLines.Visible = false;

@@ -156,7 +156,7 @@ public partial class RP_UsersTop20_Range : Page
 
 	private string makeDBConnString(string cookieName, string dbname)
 	{
-		string o = "";
+		string conn = "";
 		try
 		{
 			SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
@@ -165,10 +165,10 @@ public partial class RP_UsersTop20_Range : Page
 			builder.ConnectTimeout = 7;
 			builder.UserID = getCookieValue(cookieName, "user");
 			builder.Password = getCookieValue(cookieName, "password");
-			o = builder.ConnectionString;
+			conn = builder.ConnectionString;
 		}
 		catch { }
-		return o;
+		return conn;
 	}
 
 

@@ -514,13 +514,13 @@ public class Settings : System.Web.UI.Page
             builder.ConnectTimeout = 7;
             builder.UserID = user ?? "";
             builder.Password = pw ?? "";
-            SqlConnection cnND = new SqlConnection(builder.ConnectionString);
+            SqlConnection conn = new SqlConnection(builder.ConnectionString);
             try
             {
-                cnND.Open();
+                conn.Open();
                 SqlCommand cmd = new SqlCommand();
 
-                cmd.Connection = cnND;
+                cmd.Connection = conn;
 
                 cmd.CommandText = "SELECT top 1 * FROM information_schema.tables";
 
@@ -539,8 +539,8 @@ public class Settings : System.Web.UI.Page
             }
             finally
             {
-                cnND.Close();
-                cnND.Dispose();
+                conn.Close();
+                conn.Dispose();
             }
         }
         catch
@@ -675,13 +675,13 @@ public class Settings : System.Web.UI.Page
             builder.ConnectTimeout = 7;
             builder.UserID = user ?? "";
             builder.Password = pw ?? "";
-            SqlConnection cnND = new SqlConnection(builder.ConnectionString);
+            SqlConnection conn = new SqlConnection(builder.ConnectionString);
             try
             {
-                cnND.Open();
+                conn.Open();
                 SqlCommand cmd = new SqlCommand();
 
-                cmd.Connection = cnND;
+                cmd.Connection = conn;
 
                 cmd.CommandText = "SELECT count(*) as cnt from AbDnMapping";
 
@@ -704,8 +704,8 @@ public class Settings : System.Web.UI.Page
             }
             finally
             {
-                cnND.Close();
-                cnND.Dispose();
+                conn.Close();
+                conn.Dispose();
             }
         }
         catch

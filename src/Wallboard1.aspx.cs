@@ -1451,8 +1451,8 @@ public partial class Wallboard1 : System.Web.UI.Page
                         string coordcity = Dlib.GetPageContent("https://reseller.vendor.example/bocreseller/GetGEOFromNum.aspx?phone=" + r.Caller.TrimStart('+'));
 
                         string coord = coordcity.Split('\n')[0];
-                        string latlon = coord.Split(',')[0];
-                        string mcoord = latlon + "," + coord.Split(',')[1];
+                        string lat = coord.Split(',')[0];
+                        string mcoord = lat + "," + coord.Split(',')[1];
 
                         string metatitle = "<strong>" + HttpUtility.HtmlEncode(getAgent(r.Agent)) + "</strong>" + "<br/>" + HttpUtility.HtmlEncode(r.Caller) + "<br/>" + HttpUtility.HtmlEncode(coord.Split(',')[2].Replace("  ", " ,")) + "<br/>" + HttpUtility.HtmlEncode(r.CallTime) + "<br/>" + HttpUtility.HtmlEncode(r.Workflow);
 
@@ -1474,8 +1474,8 @@ public partial class Wallboard1 : System.Web.UI.Page
                         string coordcity = Dlib.GetPageContent("https://reseller.vendor.example/bocreseller/GetGEOFromNum.aspx?phone=" + r.Caller.TrimStart('+'));
 
                         string coord = coordcity.Split('\n')[0];
-                        string latlon = coord.Split(',')[0];
-                        string mcoord = latlon + "," + coord.Split(',')[1];
+                        string lat = coord.Split(',')[0];
+                        string mcoord = lat + "," + coord.Split(',')[1];
 
                         string metatitle = "<strong>" + HttpUtility.HtmlEncode(r.Agent) + "</strong>" + "<br/>" + HttpUtility.HtmlEncode(r.Caller) + "<br/>" + HttpUtility.HtmlEncode(coord.Split(',')[2].Replace("  ", " ,")) + "<br/>" + HttpUtility.HtmlEncode(r.CallTime) + "<br/>" + HttpUtility.HtmlEncode(r.Workflow);
 
